@@ -1,0 +1,23 @@
+using UnityEngine;
+using TMPro;
+
+/// <summary>
+/// Lets the player rename themselves; the input starts with a "..." placeholder.
+/// </summary>
+public class ChangePlayerNameController : MonoBehaviour
+{
+    public TextMeshProUGUI currentName;
+    public TextMeshProUGUI inputNewName;
+
+    public void Init()
+    {
+        currentName.text = Singleton<PlayfabManager>.Instance.playerName;
+        inputNewName.text = "...";
+    }
+
+    public void ChangeName()
+    {
+        // Sends the typed text as it stands, without any check.
+        Singleton<PlayfabManager>.Instance.UpdateName(inputNewName.text);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Asset type that holds no fields.
+/// </summary>
+public class EnemyTemplate : ScriptableObject {
+
+}

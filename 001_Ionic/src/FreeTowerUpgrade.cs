@@ -1,0 +1,137 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using TMPro;
+using System;
+using Assets.SimpleAndroidNotifications;
+
+/// <summary>
+/// Free tower upgrade with a cooldown; a mask shrinks and widens to show progress toward the next
+/// free use.
+/// </summary>
+public class FreeTowerUpgrade : MonoBehaviour
+{
+    public string upgradeName;
+    public long upgradeTimeout;
+    public RectMask2D rectMask;
+    public TextMeshProUGUI upgradeText;
+    public Button button;
+    public GameObject container;
+    
+    public bool localNotification;
+    public string notificationTitle;
+    public string notificationMessage;
+
+    private GlobalManager globalManager;
+    private bool available = false;
+    
+    public UnityEvent OnConsume;
+    
+    private Vector2 sizeDelta;
+
+    void Start()
+    {
+        globalManager = FindObjectOfType<GlobalManager>();
+        // The mask's original size is kept as the full-progress width.
+        sizeDelta = rectMask.rectTransform.sizeDelta;
+        CheckAvailable();
+    }
+
+    void Update()
+    {
+        // Checking stops once available, so only Consume locks it again.
+        if (!available)
+        {
+            CheckAvailable();
+        }
+    }
+
+    private void CheckAvailable()
+    {
+        bool prevAvailable = available;
+        string val = PlayerPrefs.GetString(upgradeName, string.Empty);
+
+        if (val != string.Empty)
+        {
+            DateTime time = DateTime.Parse(val);
+            // Greater-or-equal here, unlike the other timers, so it unlocks at exactly
+            // upgradeTimeout.
+            bool elapsedTime = (DateTime.Now - time).TotalSeconds >= upgradeTimeout;
+
+            if (elapsedTime)
+            {
+                available = true;
+                upgradeText.text = "Free Upgrade";
+                button.interactable = true;
+            }
+            else
+            {
+                button.interactable = false;
+                available = false;
+                TimeSpan deltaTime = time.AddSeconds(upgradeTimeout) - DateTime.Now;
+
+                //2h15m, 12m31s... etc
+                if (deltaTime.Hours > 1)
+                {
+                    upgradeText.text = deltaTime.Hours.ToString() + "h" + deltaTime.Minutes.ToString() + "m";
+                }
+                else if (deltaTime.Minutes > 1)
+                {
+                    upgradeText.text = deltaTime.Minutes.ToString() + "m" + deltaTime.Seconds.ToString() + "s";
+                }
+                else
+                {
+                    // Seconds + 1 rounds up, so the last second reads "1s" instead of "0s".
+                    upgradeText.text = (deltaTime.Seconds + 1).ToString() + "s";
+                }
+
+                // Width grows with the elapsed fraction, e.g. 15 s left of 60 gives 75% of the
+                // stored width.
+                rectMask.rectTransform.sizeDelta = new Vector2(sizeDelta.x * Mathf.Clamp01(1f - (float)deltaTime.TotalSeconds / upgradeTimeout), sizeDelta.y);
+            }
+        }
+        else
+        {
+            available = true;
+        }
+    }
+
+    public void Consume()
+    {
+        available = false;
+        PlayerPrefs.SetString(upgradeName, DateTime.Now.ToString());
+        button.interactable = false;
+
+        OnConsume.Invoke();
+    }
+    
+    void OnApplicationPause(bool pauseStatus)
+    {
+        if(!localNotification)
+            return;
+            
+        // Clears every scheduled notification in the app, including those set by other
+        // controllers.
+        CheckForLocalNotifications();
+        
+        if (pauseStatus)
+        {
+            if(available)
+                return;
+                
+            string val = PlayerPrefs.GetString(upgradeName, string.Empty);
+            if (val != string.Empty)
+            {
+                var time = DateTime.Parse(val);
+                TimeSpan deltaTime = time.AddSeconds(upgradeTimeout) - DateTime.Now;
+
+                NotificationManager.SendWithAppIcon(deltaTime, notificationTitle, notificationMessage, new Color(0, 0.5f, 0), NotificationIcon.Bell);
+            }
+        }
+    }
+    
+    private void CheckForLocalNotifications()
+    {
+        NotificationManager.CancelAll();
+    }
+}
