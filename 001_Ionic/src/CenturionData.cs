@@ -18,7 +18,7 @@ public class CenturionData : EnemyData
         this.speed = Mathf.Max(this.speed, (this.properties as CenturionProperties).minSpeed);
 
         //normal tower damage
-        if (damage.source == DamageSource.FromTower)
+        if (damage.source == DamageInfo.DamageSource.Tower)
         {
             this.hitpoints -= damage.damage;
 
@@ -63,7 +63,7 @@ public class CenturionData : EnemyData
         {
             enemyVisuals.GetComponent<EnemyController>().healthbarController.SetPercentage(this.hitpointsPercentage);
 
-            if ((damage.source == DamageSource.FromTower && damage.projectilesProperties.frostDamage) || damage.coldFinger)
+            if ((damage.source == DamageInfo.DamageSource.Tower && damage.projectilesProperties.frostDamage) || damage.coldFinger)
             {
                 // Cold finger takes precedence for the animation length when both kinds of frost
                 // apply.

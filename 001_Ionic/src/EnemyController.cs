@@ -123,7 +123,7 @@ public class EnemyController : MonoBehaviour {
         Vector3 scale = enemyVisuals.transform.localScale;
 		Vector3 hbScale = healthbarController.gameObject.transform.localScale;
 		
-		if (direction == EnemyFacingDirection.West) {
+		if (direction == EnemyFacingDirection.Left) {
 			scale.x = -Mathf.Abs (scale.x);
 			hbScale.x = -Mathf.Abs (healthbarController.gameObject.transform.localScale.x);
 		} else {

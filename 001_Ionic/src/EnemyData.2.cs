@@ -176,7 +176,7 @@ public class EnemyData
     // Return true if dead
     public virtual bool DoDamage(DamageInfo damage)
     {
-        if (damage.source == DamageInfo.Source.Tower)
+        if (damage.source == DamageInfo.DamageSource.Tower)
         {
             hitpoints -= damage.damage;
             if (damage.projectilesProperties.frostDamage)
@@ -216,7 +216,7 @@ public class EnemyData
         if (enemyVisuals != null)
         {
             enemyVisuals.GetComponent<EnemyController>().healthbarController.SetPercentage(hitpointsPercentage);
-            if ((damage.source == DamageInfo.Source.Tower && damage.projectilesProperties.frostDamage) || damage.coldFinger)
+            if ((damage.source == DamageInfo.DamageSource.Tower && damage.projectilesProperties.frostDamage) || damage.coldFinger)
             {
                 float dur = damage.coldFinger ? damage.coldFingerDuration : damage.projectilesProperties.frostDuration;
                 enemyVisuals.GetComponent<EnemyController>().PlayFrostAnim(dur);

@@ -34,7 +34,7 @@ public static class ExtensionMethods
     /// Values up to 10000 print in full. Larger ones divide by 1000 until under 1000, keep two
     /// digits of the last remainder and add a suffix; 12345 gives "12.34K" and 5000000 gives "5M".
     /// </summary>
-    public static string GetText(BigInteger num)
+    public static string GetText(this BigInteger num)
     {
         if(num > 10000)
         {

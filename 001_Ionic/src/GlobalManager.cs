@@ -10,7 +10,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Analytics;
-using UnityEngine.Networking;
 using System.Security.Cryptography;
 using PlayFab;
 using UnityEngine.SceneManagement;
@@ -90,7 +89,7 @@ public class GlobalManager : Singleton<GlobalManager>
 			}
 		}
 
-		if (state == GlobalState.None)
+		if (state == GlobalState.Paused)
 		{
 			return;
 		}

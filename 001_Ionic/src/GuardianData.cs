@@ -32,7 +32,7 @@ public class GuardianData : EnemyData
     public override bool DoDamage(DamageInfo damage)
     {
         //normal tower damage
-        if (damage.source == DamageSource.FromTower)
+        if (damage.source == DamageInfo.DamageSource.Tower)
         {
             if (this.shieldUp)
             {

@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using UnityEngine.U2D;
 using System.Collections.Generic;
 
 /// <summary>

@@ -139,7 +139,7 @@ public class LevelPin : MonoBehaviour
     {
         // Animates progress only for pins whose level is not being rendered and whose wave is in
         // play.
-        if (simulator.renderingState == RenderingState.Inactive && simulator._simulatorState == SimulatorState.WavePlaying)
+        if (simulator.renderingState == SimulatorRenderingState.Headless && simulator._simulatorState == SimulatorState.WavePlaying)
         {
             // The float cast avoids integer division. 15 kills out of 20 gives 0.75.
             float target = (float)simulator.WaveStats.numKilled / simulator.Wave.killsRequired;

@@ -56,7 +56,7 @@ public class LichKingData : EnemyData
     public override bool DoDamage(DamageInfo damage)
     {
 		//normal tower damage
-		if (damage.source == DamageSource.FromTower)
+		if (damage.source == DamageInfo.DamageSource.Tower)
         {
             this.hitpoints -= damage.damage;
 
@@ -121,7 +121,7 @@ public class LichKingData : EnemyData
         {
             enemyVisuals.GetComponent<EnemyController>().healthbarController.SetPercentage(this.hitpointsPercentage);
 
-            if ((damage.source == DamageSource.FromTower && damage.projectilesProperties.frostDamage) || damage.coldFinger)
+            if ((damage.source == DamageInfo.DamageSource.Tower && damage.projectilesProperties.frostDamage) || damage.coldFinger)
             {
                 float duration = damage.coldFinger ? damage.coldFingerDuration : damage.projectilesProperties.frostDuration;
                 enemyVisuals.GetComponent<EnemyController>().PlayFrostAnim(duration);

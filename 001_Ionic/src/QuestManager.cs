@@ -92,7 +92,7 @@ public class QuestManager
     {
         for (int i = 0; i < activeQuests.Count; i++)
         {
-            if (activeQuests[i].id == QuestId.WaveCompleted)
+            if (activeQuests[i].id == QuestId.CompleteWaves)
             {
                 activeQuests[i].currentValue++;
                 if (activeQuests[i].currentValue >= activeQuests[i].template.requirement[activeQuests[i].difficulty])

@@ -1,5 +1,4 @@
 using System.Numerics;
-using AppAdvisory.HelloMax;
 using TMPro;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using DoozyUI;
 using TMPro;
-using Unity.Analytics;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using DoozyUI;
 using TMPro;
-using Unity.Analytics;
+using UnityEngine.Analytics;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,0 +1,6 @@
+using UnityEngine.Tilemaps;
+
+public class GenericTile : TileBase
+{
+    public MapTheme theme;
+}

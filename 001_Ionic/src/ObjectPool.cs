@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Instances of one prefab. A limited pool keeps at most limit instances out at once and hands out
+/// the oldest one again when all are in use.
+/// </summary>
+public class ObjectPool
+{
+    GameObject prefab;
+    int limit;
+    List<GameObject> free = new List<GameObject>();
+    List<GameObject> inUse = new List<GameObject>();
+
+    public ObjectPool(GameObject prefab, int limit = 0)
+    {
+        this.prefab = prefab;
+        this.limit = limit;
+    }
+
+    public GameObject GetObject()
+    {
+        // Instances destroyed with their scene are dropped.
+        free.RemoveAll(o => o == null);
+        inUse.RemoveAll(o => o == null);
+
+        GameObject obj;
+        if (free.Count > 0)
+        {
+            obj = free[free.Count - 1];
+            free.RemoveAt(free.Count - 1);
+        }
+        else if (limit > 0 && inUse.Count >= limit)
+        {
+            obj = inUse[0];
+            inUse.RemoveAt(0);
+            obj.SetActive(false);
+        }
+        else
+        {
+            obj = Object.Instantiate(prefab);
+        }
+
+        obj.SetActive(true);
+        if (limit > 0)
+        {
+            inUse.Add(obj);
+        }
+        return obj;
+    }
+
+    public void ReturnObject(GameObject obj)
+    {
+        if (obj == null || free.Contains(obj))
+        {
+            return;
+        }
+        inUse.Remove(obj);
+        obj.SetActive(false);
+        free.Add(obj);
+    }
+}
