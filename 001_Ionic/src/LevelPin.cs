@@ -24,7 +24,7 @@ public class LevelPin : MonoBehaviour
     public TextMeshProUGUI mapName;
     Sequence tweenProgress;
     // Start is called before the first frame update
-    void Start()
+    protected void Start()
     {
         // A pin with no simulator is left inert, with no listeners and no display.
         if (simulator == null) return;
@@ -137,6 +137,7 @@ public class LevelPin : MonoBehaviour
 
     public void UpdateProgress()
     {
+        if (simulator == null) return;
         // Animates progress only for pins whose level is not being rendered and whose wave is in
         // play.
         if (simulator.renderingState == SimulatorRenderingState.Headless && simulator._simulatorState == SimulatorState.WavePlaying)
@@ -154,6 +155,7 @@ public class LevelPin : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (simulator == null) return;
         UpdateIdleIncome();
     }
 

@@ -31,14 +31,6 @@ public class MapPinController : LevelPin
     public void Init(GameplaySimulator sim)
     {
         simulator = sim;
-        simulator.OnEnemyKilled.AddListener(EnemyKilled);
-        simulator.OnWaveFailed.AddListener(WaveFailed);
-        simulator.OnWaveCompleted.AddListener(WaveCompleted);
-        simulator.OnWaveStarted.AddListener(WaveStarted);
-        simulator.OnIdleIncome.AddListener(OnIdleIncome);
-        simulator.OnCoinsChanged.AddListener(OnCoinsChanged);
-
-        WaveStarted(simulator);
-        UpdateMapSprite();
+        Start();
     }
 }
