@@ -53,6 +53,8 @@ public class GameAssets
         ProjectileProperties bullet = Make<ProjectileProperties>(p => { p.id = ProjectileId.Default; p.speed = 8; });
         ProjectileProperties shell = Make<ProjectileProperties>(p => { p.id = ProjectileId.Cannon; p.speed = 6; p.splashDamage = true; p.splashRadius = 1; });
         ProjectileProperties missile = Make<ProjectileProperties>(p => { p.id = ProjectileId.TinyTracker; p.speed = 4; p.acceleration = 0.2f; });
+        ProjectileProperties ice = Make<ProjectileProperties>(p => { p.id = ProjectileId.Frost; p.speed = 6; p.frostDamage = true; p.frostDuration = 2; p.frostSpeedModifier = 0.5f; });
+        ProjectileProperties seeker = Make<ProjectileProperties>(p => { p.id = ProjectileId.Tracker; p.speed = 2; p.acceleration = 0.1f; p.distanceMultiplier = 0.5f; });
 
         EnemyMovementClass both = EnemyMovementClass.Ground | EnemyMovementClass.Air;
         TowerProperties micro = TowerProps<TowerProperties>("Micro Turret", "Quick little shots at anything.", 3, 0.5f, 1, both, Immunity.Physical);
@@ -65,6 +67,8 @@ public class GameAssets
         TowerProperties tiny = TowerProps<TowerProperties>("Tiny Tracker", "Homing missiles at the front or back.", 4, 2, 3, both, Immunity.Physical);
         tiny.limitedTargetingMode = true;
         tiny.allowedTargetingMode = new List<TargetingMode> { TargetingMode.FirstCreep, TargetingMode.LastCreep };
+        TowerProperties frost = TowerProps<TowerProperties>("Frost Tower", "Icy shots that slow what they hit.", 3, 1, 1, EnemyMovementClass.Ground, Immunity.Magical);
+        TowerProperties tracker = TowerProps<TowerProperties>("Tracker Tower", "Seekers that hit harder the farther they fly.", 4, 1.5f, 2, both, Immunity.Physical);
 
         TowerCollection towers = Make<TowerCollection>(c => c.towerPrefabs = new List<GameObject>
         {
@@ -73,10 +77,13 @@ public class GameAssets
             Tower(TowerId.BBGunTower, bb, bullet),
             Tower(TowerId.LaserTower, laser, bullet),
             Tower(TowerId.TinyTracker, tiny, missile),
+            Tower(TowerId.FrostTower, frost, ice),
+            Tower(TowerId.TrackerTower, tracker, seeker),
         });
         ProjectileCollection projectiles = Make<ProjectileCollection>(c => c.projectilePrefabs = new List<GameObject>
         {
             Projectile(ProjectileId.Default), Projectile(ProjectileId.Cannon), Projectile(ProjectileId.TinyTracker),
+            Projectile(ProjectileId.Frost), Projectile(ProjectileId.Tracker),
         });
         PricingData prices = Make<PricingData>(p => p.towerPrices = new List<TowerBasePrice>
         {
@@ -85,6 +92,8 @@ public class GameAssets
             new TowerBasePrice { id = TowerId.BBGunTower, priceValue = "1500" },
             new TowerBasePrice { id = TowerId.LaserTower, priceValue = "2500" },
             new TowerBasePrice { id = TowerId.TinyTracker, priceValue = "2000" },
+            new TowerBasePrice { id = TowerId.FrostTower, priceValue = "1200" },
+            new TowerBasePrice { id = TowerId.TrackerTower, priceValue = "1800" },
         });
 
         EnemyCollection enemies = Make<EnemyCollection>(c => c.enemyPrefabs = new List<GameObject>
@@ -152,6 +161,8 @@ public class GameAssets
                 Quest(QuestId.SquashCreep, 1, "Squash {0} {1}s", 3, 6, 12),
                 Quest(QuestId.CollectCoins, 0, "Tap {0} coins", 5, 15, 30),
                 Quest(QuestId.TapUndamagedCreeps, 1, "Tap {0} creeps before they get hurt", 5, 10, 20),
+                Quest(QuestId.CompleteWaves, 2, "Complete {0} waves", 2, 4, 8),
+                Quest(QuestId.UpgradeDifferentTowers, 2, "Upgrade {0} different towers", 1, 2, 3),
             });
             s.bonuses = Make<LevelBonusCollection>(b => b.bonuses = new List<LevelBonusTemplate>
             {
@@ -161,6 +172,7 @@ public class GameAssets
                 Bonus(LevelBonusId.Tapacitor, 2, "+{0} tapacitor charges"),
                 Bonus(LevelBonusId.CreepSpeed, 10, "Creeps walk {0}% slower"),
                 Bonus(LevelBonusId.SnailiensCoinDrop, 25, "Snailiens drop {0}% more coins"),
+                Bonus(LevelBonusId.SoldTowers, 100, "Sold towers pay back {0}% of their value"),
             });
             s.bonusWaveUnlock = new List<int> { 5, 10, 15 };
             s.bonusBuyPrices = new List<int> { 100, 200, 300 };
@@ -205,6 +217,8 @@ public class GameAssets
             new TowerAvatar { id = TowerId.BBGunTower, sprite = Blank() },
             new TowerAvatar { id = TowerId.LaserTower, sprite = Blank() },
             new TowerAvatar { id = TowerId.TinyTracker, sprite = Blank() },
+            new TowerAvatar { id = TowerId.FrostTower, sprite = Blank() },
+            new TowerAvatar { id = TowerId.TrackerTower, sprite = Blank() },
         });
         themes = Make<MapThemesCollection>(c => c.themes = new List<MapTheme>
         {

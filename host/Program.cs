@@ -106,10 +106,14 @@ public static class HostGame
         Frames(1);
     }
 
-    // A tap on the visible UI button whose object path ends with the given name.
+    // A tap on the visible UI button whose object path ends with the given name; "NAME #N" takes the Nth such button
+    // in the order they were made (e.g. the towers menu's buttons, in the tower collection's order).
     public static bool Click(string name)
     {
-        UIButton button = UnityEngine.Object.FindObjectsOfType<UIButton>().FirstOrDefault(b => Shown(b) && Path(b.transform).EndsWith(name));
+        int hash = name.LastIndexOf(" #");
+        int n = hash > 0 ? int.Parse(name.Substring(hash + 2)) : 1;
+        name = hash > 0 ? name.Substring(0, hash) : name;
+        UIButton button = UnityEngine.Object.FindObjectsOfType<UIButton>().Where(b => Shown(b) && Path(b.transform).EndsWith(name)).Skip(n - 1).FirstOrDefault();
         if (button == null)
         {
             throw new ArgumentException("no visible button " + name);
@@ -117,7 +121,18 @@ public static class HostGame
         return button.Click();
     }
 
-    // The visible texts by object path, the open UI elements and the buttons that can be clicked.
+    // The player types into the visible text field whose object path ends with the given name.
+    public static void Type(string name, string text)
+    {
+        TMP_Text field = UnityEngine.Object.FindObjectsOfType<TMP_Text>().FirstOrDefault(x => Shown(x) && Path(x.transform).EndsWith(name));
+        if (field == null)
+        {
+            throw new ArgumentException("no visible text field " + name);
+        }
+        field.text = text;
+    }
+
+    // The visible texts by object path, the tappable things in the level, the open UI elements and the buttons that can be clicked.
     public static string Screen()
     {
         StringBuilder sb = new StringBuilder();
@@ -126,6 +141,12 @@ public static class HostGame
         foreach ((Component c, string text) in texts.Where(x => Shown(x.Item1) && !string.IsNullOrEmpty(x.Item2)).OrderBy(x => Path(x.Item1.transform)))
         {
             sb.AppendLine("  " + Path(c.transform) + ": " + text);
+        }
+        // The tappable things the player sees in the level (enemies, coins, slots) at their world points, with their bars' fill.
+        foreach (Collider2D c in UnityEngine.Object.FindObjectsOfType<Collider2D>().Where(x => x.enabled && Shown(x) && x.GetComponentInChildren<SpriteRenderer>() != null).OrderBy(x => Path(x.transform)))
+        {
+            string bars = string.Concat(c.GetComponentsInChildren<HealthBarController>().Select(b => " " + b.name + " " + Math.Round(b.blood.transform.localScale.x * 100) + "%"));
+            sb.AppendLine(FormattableString.Invariant($"  {Path(c.transform)} at ({c.transform.position.x:0.00}, {c.transform.position.y:0.00}){bars}"));
         }
         IEnumerable<string> open = UnityEngine.Object.FindObjectsOfType<UIElement>().Where(e => e.isVisible && Shown(e))
             .Select(e => e.elementName + (e.elementCategory == "" ? "" : "/" + e.elementCategory));
@@ -156,9 +177,10 @@ public static class Program
     const string Help = @"commands, one per line (# comments):
   frames N | wait SECONDS          run frames of 1/30 s
   call Type.Method [args]          a public handler on the live component of that type (a wired button)
-  click NAME                       the visible UI button whose object path ends with NAME
+  click NAME [#N]                  the visible UI button whose object path ends with NAME (the Nth of them)
   tap X Y | drag X1 Y1 X2 Y2       touch at world points
   key NAME                         press a key for a frame (e.g. Escape)
+  type NAME TEXT                   type TEXT into the visible text field whose object path ends with NAME
   pause | resume | screen | quit | help";
 
     public static int Main(string[] args)
@@ -175,6 +197,7 @@ public static class Program
                 continue;
             }
             Console.WriteLine("> " + line);
+            string url = Application.lastOpenedURL;
             try
             {
                 if (!Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
@@ -185,6 +208,10 @@ public static class Program
             catch (Exception e)
             {
                 Console.WriteLine("error: " + e.Message);
+            }
+            if (Application.lastOpenedURL != url)
+            {
+                Console.WriteLine("the browser opens " + Application.lastOpenedURL);
             }
         }
         if (HostGame.QuitRequested)
@@ -225,6 +252,9 @@ public static class Program
                 break;
             case "key":
                 HostGame.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
+                break;
+            case "type":
+                HostGame.Type(w[1], string.Join(" ", w.Skip(2)));
                 break;
             case "pause":
             case "resume":

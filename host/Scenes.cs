@@ -24,7 +24,7 @@ public static class Scenes
     {
         typeof(InstakillUpgrade), typeof(StunUpgradeController), typeof(ColdFingersUpgradeController),
         typeof(TeleportationUpgradeController), typeof(KnockbackUpgradeController), typeof(RubyThiefUpgradeController),
-        typeof(CoinThiefUpgradeController), typeof(TowerDamageUpgradeController), typeof(TowerDiscountUpgradeController),
+        typeof(CoinThiefUpgradeController), typeof(PierceUpgradeController), typeof(TowerDamageUpgradeController), typeof(TowerDiscountUpgradeController),
         typeof(TowerCriticalChanceUpgradeController), typeof(TowerCriticalMultiplierUpgradeController),
         typeof(EnemyRewardUpgradeController), typeof(IdleIncomeUpgradeController), typeof(IdleIncomeCollectUpgradeController),
     };
@@ -69,6 +69,7 @@ public static class Scenes
         new GameObject("MusicManager").AddComponent<MusicManager>();
         new GameObject("GameConfigManager").AddComponent<GameConfigManager>();
         new GameObject("GameStats").AddComponent<GameStats>();
+        new GameObject("FacebookManager").AddComponent<FacebookManager>();
 
         GameObject cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
@@ -87,7 +88,15 @@ public static class Scenes
             for (int j = 0; j < assets.progression.worlds[i].levels.Count; j++)
             {
                 GameObject pin = Child(world.transform, "Pin " + (i + 1) + "-" + (j + 1), typeof(UIButton));
-                world.levelPins.Add(Fill(pin.AddComponent<MapPinController>()));
+                MapPinController mapPin = Fill(pin.AddComponent<MapPinController>());
+                // The locked look's texts sit under disabledObj; the level's name and progress under enabledObj.
+                mapPin.disabledLevelName.transform.SetParent(mapPin.disabledObj.transform, false);
+                mapPin.disabledCrowns.transform.SetParent(mapPin.disabledObj.transform, false);
+                foreach (Component c in new Component[] { mapPin.levelName, mapPin.waveProgress, mapPin.incomeProgress, mapPin.waveNumberText, mapPin.incomeText })
+                {
+                    c.transform.SetParent(mapPin.enabledObj.transform, false);
+                }
+                world.levelPins.Add(mapPin);
             }
             gm.worlds.Add(Fill(world));
         }
@@ -172,6 +181,10 @@ public static class Scenes
             c.soundsToggle = Child<CustomToggleController>(c, "soundsToggle");
             c.soundsToggle.ToggleOn.AddListener(sound.ToggleSound);
             c.soundsToggle.ToggleOff.AddListener(sound.ToggleSound);
+            c.musicToggle.ToggleOn.AddListener(Singleton<MusicManager>.Instance.ToggleMusic);
+            c.musicToggle.ToggleOff.AddListener(Singleton<MusicManager>.Instance.ToggleMusic);
+            On(c.musicToggle.gameObject.AddComponent<UIButton>().gameObject, c.musicToggle.SimpleToggle);
+            On(c.soundsToggle.gameObject.AddComponent<UIButton>().gameObject, c.soundsToggle.SimpleToggle);
         });
         ui.tutorialKyle7 = Popup<SpeechTextController>(t, "tutorialKyle7");
 
@@ -182,16 +195,27 @@ public static class Scenes
         ui.TapDamage = Child<TapDamageController>(ui, "TapDamage").gameObject;
         ui.soundToggle = Child<SettingsToggle>(ui, "soundToggle").gameObject;
         ui.soundToggle.AddComponent<UIButton>().OnClick.AddListener(sound.ToggleSound);
+        ui.musicToggle = Child<SettingsToggle>(ui, "musicToggle").gameObject;
+        ui.musicToggle.AddComponent<UIButton>().OnClick.AddListener(Singleton<MusicManager>.Instance.ToggleMusic);
         ui.crownsImage = Child(t, "crownsImage", typeof(DOTweenAnimation));
         ui.crownsTooltip = Child(t, "crownsTooltip", typeof(UIElement));
+        ui.crownsTooltip.GetComponent<UIElement>().elementName = "crownsTooltip";
         ui.crownsHand = Child(t, "crownsHand", typeof(CrownTutorialDismiss));
         ui.coinSpawner = Child<CoinSpawner>(ui, "coinSpawner");
         ui.speed = Child(t, "speed", typeof(UIButton));
+        // Kyle's last hint types its line into the text the kills update.
+        SpeechTextController kyle7 = ui.tutorialKyle7.GetComponent<SpeechTextController>();
+        ui.kyle7Text = kyle7.textField;
+        ui.tutorialKyle7.OnInAnimationsFinish.AddListener(kyle7.ShowText);
         Fill(ui);
         ui.levelUnlockPlayButton.transform.SetParent(ui.levelUnlock.transform, false);
+        // The unlock toast's Play goes back to the map with the pregame popup of the level that crowns unlock.
+        On(ui.levelUnlockPlayButton, () => gm.GoToWorldMap(assets.progression.worlds[0].levels[1].level.levelId));
         ui.continueButton.transform.SetParent(ui.waveFailedPopup.transform, false);
         ui.kyle7Text.transform.SetParent(ui.tutorialKyle7.transform, false);
         ui.questsNotificationText.transform.SetParent(ui.questsNotification.transform, false);
+        Child<TextMeshProUGUI>(ui.tapacitor.transform, "text").text = "Tapacitor empty";
+        Child<TextMeshProUGUI>(ui.tapacitorTutorial.transform, "text").text = "No taps left: the tapacitor recharges over time";
 
         // The buttons whose handlers the inspector names.
         On(ui.mapButton, () => gm.GoToWorldMap());
@@ -202,7 +226,26 @@ public static class Scenes
         On(ui.towersMenu.GetComponent<TowersMenuController>().BuyButton, ui.towersMenu.GetComponent<TowersMenuController>().PlaceTower);
         On(ui.towersMenu.GetComponent<TowersMenuController>().InfoButton, ui.towersMenu.GetComponent<TowersMenuController>().ShowTowerProperties);
         On(ui.waveCompletedPopup.GetComponent<WaveCompleteController>().doubleButton, ui.waveCompletedPopup.GetComponent<WaveCompleteController>().Double);
+        On(Child(ui.waveCompletedPopup.transform, "closeButton", typeof(UIButton)), ui.waveCompletedPopup.GetComponent<WaveCompleteController>().Hide);
+        On(Child(ui.bossWaveComplete.transform, "closeButton", typeof(UIButton)), ui.bossWaveComplete.GetComponent<BossWaveCompleteController>().Hide);
         On(ui.idleIncomePopup.GetComponent<IdleIncomeMenu>().doubleButton, ui.idleIncomePopup.GetComponent<IdleIncomeMenu>().Double);
+        On(Child(ui.idleIncomePopup.transform, "collectButton", typeof(UIButton)), () => ui.idleIncomePopup.GetComponent<IdleIncomeMenu>().Collect());
+        On(Child(ui.unlockBonus.transform, "closeButton", typeof(UIButton)), () => ui.unlockBonus.Hide());
+        // The tower panels' buttons (the towers menu's price sits on its buy button); closing the two tower menus runs
+        // GlobalManager's hide handlers.
+        TowersMenuController towers = ui.towersMenu.GetComponent<TowersMenuController>();
+        towers.towerPrice.transform.SetParent(towers.BuyButton.transform, false);
+        TowerUpgradeController upgrade = ui.towerUpgrade.GetComponent<TowerUpgradeController>();
+        On(Child(ui.towerUpgrade.transform, "upgradeButton", typeof(UIButton)), upgrade.UpgradeTower);
+        On(Child(ui.towerUpgrade.transform, "multiBuy", typeof(UIButton)), upgrade.SetMultiBuy);
+        On(Child(ui.towerUpgrade.transform, "targetingModeButton", typeof(UIButton)), upgrade.ChangeTowerTargetingMode);
+        On(Child(ui.towerUpgrade.transform, "selectedTargetingButton", typeof(UIButton)), upgrade.ChangeTowerSelectedTargeting);
+        On(Child(ui.towerUpgrade.transform, "sellButton", typeof(UIButton)), upgrade.SellTower);
+        On(Child(ui.sellTower.transform, "confirmButton", typeof(UIButton)), ui.sellTower.GetComponent<SellTowerController>().SellTower);
+        On(Child(ui.sellTower.transform, "cancelButton", typeof(UIButton)), () => ui.sellTower.Hide());
+        On(Child(ui.towerProperties.transform, "closeButton", typeof(UIButton)), () => ui.towerProperties.Hide());
+        ui.towersMenu.OnOutAnimationsFinish.AddListener(gm.HideTowersMenu);
+        ui.towerUpgrade.OnOutAnimationsFinish.AddListener(gm.HideTowerUpgradeMenu);
         ui.topHud.gameObject.SetActive(true);
         ui.bottomHud.gameObject.SetActive(true);
         foreach (GameObject hidden in new[] { ui.coins, ui.TapDamage, ui.speed, ui.mapButton, ui.questsButton, ui.tapacitor,
@@ -243,13 +286,17 @@ public static class Scenes
         foreach (Type type in skills)
         {
             GameObject row = Child(upgrades.transform, type.Name);
-            UpgradeUIController ui = (UpgradeUIController)row.AddComponent(type == typeof(TowerDamageUpgradeController) ? typeof(UpgradeUIControllerTowerDamage) : typeof(UpgradeUIController));
+            UpgradeUIController ui = (UpgradeUIController)row.AddComponent(type == typeof(TowerDamageUpgradeController) ? typeof(UpgradeUIControllerTowerDamage)
+                : type == typeof(PierceUpgradeController) ? typeof(UpgradeUIControllerPierce) : typeof(UpgradeUIController));
             ISkillUpgrade skill = (ISkillUpgrade)row.AddComponent(type);
             type.GetField("controller").SetValue(skill, ui);
             ui.skill = skill;
             ui.onBuy.AddListener(skill.Upgrade);
             ui.frames = new Sprite[32];
             ui.description = type.Name.Replace("Controller", "");
+            // The collect-time row shows minutes.
+            ui.formatAsMinutes = type == typeof(IdleIncomeCollectUpgradeController);
+            ui.tailingChar = ui.formatAsMinutes ? "min" : ui.tailingChar;
             GameObject buy = Child(row.transform, "buy", typeof(UIButton));
             On(buy, ui.BuyUpgrade);
             Transform price = Child(buy.transform, "price").transform;
@@ -267,6 +314,8 @@ public static class Scenes
             booster.description = id + " {0} for {1} min";
             booster.uiController = Fill(ui);
             ui.controller = Fill(booster);
+            On(Child(row.transform, "buyButton", typeof(UIButton)), booster.BuyWithGems);
+            ui.watchAdButton.OnClick.AddListener(booster.WatchAd);
             upgrades.boosterControllers.Add(ui);
         }
     }

@@ -7,7 +7,7 @@ public class FormulaTests
     public void UpgradeCostForOneAndManyLevels()
     {
         Assert.Equal(new BigInteger(200), ProgressionHelper.GetUpgradeCost(100, 2f));
-        Assert.Equal(new BigInteger(700), ProgressionHelper.GetUpgradeCost(100, 2f, 3));
+        Assert.Equal(new BigInteger(1400), ProgressionHelper.GetUpgradeCost(100, 2f, 3));
         Assert.Equal(new BigInteger(800), ProgressionHelper.GetNextUpgradeCost(100, 2f, 3));
     }
 

@@ -122,7 +122,7 @@ public class SpawnerData
         newEnemy.startPosition = position;
         newEnemy.tapped = false;
 
-        if(newEnemy.isBoss && GlobalManager.Instance.activeSimulator != null)
+        if(newEnemy.isBoss && GlobalManager.Instance.activeSimulator != null && GlobalManager.Instance.activeSimulator.levelData.spawners.Contains(this))
             GlobalManager.Instance.gameplayUI.SetWaveNumber(newEnemy.properties.enemyName);
         // Paths whose categories list this enemy are tried first, then paths with no limits, then
         // all paths.

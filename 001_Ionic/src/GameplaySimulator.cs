@@ -947,7 +947,6 @@ public class GameplaySimulator : MonoBehaviour
                 info.coldFinger = true;
                 info.coldFingerDuration = 3f;
                 info.coldFingerModifier = 0.5f;
-                enemy.DoDamage(info);
                 killed = enemy.DoDamage(info);
                 SpawnDamageText(enemy.enemyVisuals, info, killed);
                 if (killed)

@@ -277,7 +277,7 @@ public class GlobalManager : Singleton<GlobalManager>
 		else if (step == TutorialStep.FinishWave)
 		{
 			gameSaveData.tutorialStep = 6;
-			gameplayUI.tutorialKyle7.GetComponentInChildren<SpeechTextController>().displayText = "Crush " + activeSimulator.GetLevelController().objectiveText.text + " more Snailien" + (activeSimulator.GetLevelController().objectiveText.text.Equals("1") ? "" : "s") + " to complete the wave";
+			gameplayUI.tutorialKyle7.GetComponentInChildren<SpeechTextController>(true).displayText = "Crush " + activeSimulator.GetLevelController().objectiveText.text + " more Snailien" + (activeSimulator.GetLevelController().objectiveText.text.Equals("1") ? "" : "s") + " to complete the wave";
 			gameplayUI.tutorialKyle7.Show();
 			gameplayUI.tutorialKyle6.Hide();
 			gameplayUI.towersBuyHand.SetActive(false);
@@ -1571,13 +1571,13 @@ public class GlobalManager : Singleton<GlobalManager>
 	}
 
 	/// <summary>
-	/// Puts the first level back to wave 0 and opens it directly with the tutorial reset.
+	/// Puts the first level back to wave 1 and opens it directly with the tutorial reset.
 	/// </summary>
 	public void ResetTutorial()
 	{
 		// Sets the step directly, without going through TriggerTutorialStep.
 		gameSaveData.tutorialStep = (int)TutorialStep.TheyBeComing;
-		simulators[0].CurrentWave = 0;
+		simulators[0].CurrentWave = 1;
 		ShowLevel(simulators[0]);
 	}
 

@@ -20,4 +20,28 @@ public class MusicManager : Singleton<MusicManager>
     {
         playing = menuLoop;
     }
+
+    // The music toggle, as SoundManager's sound toggle: "musicOn" is 1 for on and 0 for off, on by default.
+    void Start()
+    {
+        if (!PlayerPrefs.HasKey("musicOn"))
+        {
+            PlayerPrefs.SetInt("musicOn", 1);
+        }
+        ShowMusicToggle();
+    }
+
+    public void ToggleMusic()
+    {
+        PlayerPrefs.SetInt("musicOn", PlayerPrefs.GetInt("musicOn") == 1 ? 0 : 1);
+        ShowMusicToggle();
+    }
+
+    void ShowMusicToggle()
+    {
+        bool on = PlayerPrefs.GetInt("musicOn") == 1;
+        var settingsToggle = Singleton<GlobalManager>.Instance.gameplayUI.musicToggle.GetComponent<SettingsToggle>();
+        settingsToggle.target.sprite = on ? settingsToggle.onSprite : settingsToggle.offSprite;
+        settingsToggle.toggleText.text = on ? "On" : "Off";
+    }
 }

@@ -28,12 +28,11 @@ public class ProgressionHelper
     public static BigInteger GetUpgradeCost(BigInteger current, float multiplier, long numlevels = 1)
     {
         var c2 = (long) (multiplier * 1000000);
-        // A single level returns only the next cost. More levels sum the current cost and the
-        // following ones: 100 at ×2 over 3 levels is 100 + 200 + 400 = 700. Zero or fewer returns
-        // current.
+        // A single level returns only the next cost. More levels sum the next costs: 100 at ×2
+        // over 3 levels is 200 + 400 + 800 = 1400. Zero or fewer returns 0.
         if (numlevels == 1) return current * c2 / 1000000;
-        var total = current;
-        while (--numlevels > 0)
+        var total = BigInteger.Zero;
+        while (numlevels-- > 0)
         {
             current = current * c2 / 1000000;
             total += current;

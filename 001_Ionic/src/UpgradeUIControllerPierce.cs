@@ -33,9 +33,7 @@ public class UpgradeUIControllerPierce : UpgradeUIController
                 frame.color = Color.white;
                 frame.sprite = frames[level];
 
-                // The text shows this tier's price while currentPrice, used for checks and
-                // charging, is the next tier's.
-                cost.text = upgrades[level].GetPrice().ToString();
+                cost.text = upgrades[Mathf.Min(level+1, upgrades.Count-1)].GetPrice().ToString();
                 currentPrice = upgrades[Mathf.Min(level+1, upgrades.Count-1)].GetPrice();
 
                 current.text = upgrades[level].GetChance().ToString();
