@@ -1,9 +1,19 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 public class BootTests
 {
+    // The tests keep their saves in a folder of their own, never in the player's.
+    [ModuleInitializer]
+    internal static void UseOwnDataFolder()
+    {
+        Environment.SetEnvironmentVariable("IONIC_DATA_DIR", Path.Combine(Path.GetTempPath(), "ionic-tests-" + Environment.ProcessId));
+    }
+
     // A fresh save: no PlayerPrefs, a new server, the game booted through the host's builders.
     public static GlobalManager FreshBoot()
     {
