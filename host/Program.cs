@@ -231,7 +231,7 @@ public static class Program
                 HostGame.Frames(int.Parse(w[1]));
                 break;
             case "wait":
-                HostGame.Wait(float.Parse(w[1], CultureInfo.InvariantCulture));
+                HostGame.Wait(F(w[1]));
                 break;
             case "call":
                 int dot = w[1].LastIndexOf('.');
