@@ -19,11 +19,11 @@ public static class HostGame
 
     public static bool QuitRequested => Application.quitRequested;
 
-    // A fresh engine, the data assets, the scene builders, a seeded Random, then the boot scene and its first frame.
+    // A fresh engine, the server read back from its file, the data assets, the scene builders, a seeded Random, then the boot scene and its first frame.
     public static void Boot(int seed = 1)
     {
         Player.Reset();
-        PlayFab.PlayFabStandInServer.Reset();
+        PlayFab.PlayFabStandInServer.Load();
         assets = GameAssets.Build();
         Scenes.Register(assets);
         UnityEngine.Random.InitState(seed);
@@ -186,6 +186,7 @@ public static class Program
     public static int Main(string[] args)
     {
         int seed = int.TryParse(Environment.GetEnvironmentVariable("IONIC_SEED"), out int s) ? s : 1;
+        PlayFab.PlayFabStandInServer.freeRubies = long.TryParse(Environment.GetEnvironmentVariable("IONIC_FREE_RUBIES"), out long rubies) ? rubies : 0;
         HostGame.Boot(seed);
         TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
         string line;

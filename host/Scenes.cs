@@ -207,6 +207,8 @@ public static class Scenes
         SpeechTextController kyle7 = ui.tutorialKyle7.GetComponent<SpeechTextController>();
         ui.kyle7Text = kyle7.textField;
         ui.tutorialKyle7.OnInAnimationsFinish.AddListener(kyle7.ShowText);
+        // What the tutorial hides in the top HUD and shows again when it ends.
+        ui.hideInTopHUD = new List<GameObject> { ui.speed, ui.TapDamage };
         Fill(ui);
         ui.levelUnlockPlayButton.transform.SetParent(ui.levelUnlock.transform, false);
         // The unlock toast's Play goes back to the map with the pregame popup of the level that crowns unlock.
@@ -214,6 +216,10 @@ public static class Scenes
         ui.continueButton.transform.SetParent(ui.waveFailedPopup.transform, false);
         ui.kyle7Text.transform.SetParent(ui.tutorialKyle7.transform, false);
         ui.questsNotificationText.transform.SetParent(ui.questsNotification.transform, false);
+        PregamePopupController pregame = ui.pregamePopup.GetComponent<PregamePopupController>();
+        pregame.tooltipText.transform.SetParent(pregame.tooltip.transform, false);
+        UnlockBonusController unlockBonus = ui.unlockBonus.GetComponent<UnlockBonusController>();
+        unlockBonus.buyText.transform.SetParent(unlockBonus.buyObject.transform, false);
         Child<TextMeshProUGUI>(ui.tapacitor.transform, "text").text = "Tapacitor empty";
         Child<TextMeshProUGUI>(ui.tapacitorTutorial.transform, "text").text = "No taps left: the tapacitor recharges over time";
 
@@ -243,6 +249,9 @@ public static class Scenes
         On(Child(ui.towerUpgrade.transform, "sellButton", typeof(UIButton)), upgrade.SellTower);
         On(Child(ui.sellTower.transform, "confirmButton", typeof(UIButton)), ui.sellTower.GetComponent<SellTowerController>().SellTower);
         On(Child(ui.sellTower.transform, "cancelButton", typeof(UIButton)), () => ui.sellTower.Hide());
+        // The level stops while the sell confirmation is open.
+        ui.sellTower.OnInAnimationsFinish.AddListener(gm.PauseActiveSimulator);
+        ui.sellTower.OnOutAnimationsFinish.AddListener(gm.ResumeActiveSimulator);
         On(Child(ui.towerProperties.transform, "closeButton", typeof(UIButton)), () => ui.towerProperties.Hide());
         ui.towersMenu.OnOutAnimationsFinish.AddListener(gm.HideTowersMenu);
         ui.towerUpgrade.OnOutAnimationsFinish.AddListener(gm.HideTowerUpgradeMenu);

@@ -1,8 +1,11 @@
-// Stand-in for the PlayFab Unity SDK (PlayFab, PlayFab.ClientModels, PlayFab.Json): an in-memory game server; callbacks arrive on a later frame.
+// Stand-in for the PlayFab Unity SDK (PlayFab, PlayFab.ClientModels, PlayFab.Json): a game server kept in a file beside the
+// PlayerPrefs file; callbacks arrive on a later frame.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.Json;
 using PlayFab.ClientModels;
 using UnityEngine;
 
@@ -55,8 +58,10 @@ namespace PlayFab
         }
     }
 
-    // The server the client talks to: accounts, user data, statistics and display names, in memory.
-    // Host-facing: Reset() forgets everything (a new process starts empty anyway).
+    // The server the client talks to: accounts, user data, statistics and display names, and the device ids linked to
+    // them, kept in server.json in the data folder. Host-facing: Load() reads the file back, as a server keeps its
+    // accounts between runs; Reset() forgets everything, the file included; freeRubies is a grant the GetFreeRubies
+    // cloud script hands out once.
     public static class PlayFabStandInServer
     {
         internal class Account
@@ -67,9 +72,19 @@ namespace PlayFab
             public string email;
             public string password;
             public uint dataVersion;
-            public readonly Dictionary<string, string> userData = new Dictionary<string, string>();
-            public readonly Dictionary<string, int> statistics = new Dictionary<string, int>();
+            public Dictionary<string, string> userData = new Dictionary<string, string>();
+            public Dictionary<string, int> statistics = new Dictionary<string, int>();
         }
+
+        private class Saved
+        {
+            public List<Account> accounts;
+            public Dictionary<string, string> customIds;
+            public Dictionary<string, string> androidIds;
+            public Dictionary<string, string> iosIds;
+        }
+
+        public static long freeRubies;
 
         internal static readonly List<Account> accounts = new List<Account>();
         internal static readonly Dictionary<string, Account> customIds = new Dictionary<string, Account>();
@@ -78,7 +93,41 @@ namespace PlayFab
         internal static Account session;
         private static readonly System.Random random = new System.Random();
 
+        private static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true };
+
+        private static string FilePath
+        {
+            get { return Path.Combine(Application.DataDir, "server.json"); }
+        }
+
         public static void Reset()
+        {
+            Clear();
+            File.Delete(FilePath);
+            freeRubies = 0;
+        }
+
+        public static void Load()
+        {
+            Clear();
+            if (!File.Exists(FilePath))
+            {
+                return;
+            }
+            Saved saved = JsonSerializer.Deserialize<Saved>(File.ReadAllText(FilePath), json);
+            accounts.AddRange(saved.accounts);
+            Restore(customIds, saved.customIds);
+            Restore(androidIds, saved.androidIds);
+            Restore(iosIds, saved.iosIds);
+        }
+
+        internal static void Save()
+        {
+            Saved saved = new Saved { accounts = accounts, customIds = Ids(customIds), androidIds = Ids(androidIds), iosIds = Ids(iosIds) };
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(saved, json));
+        }
+
+        private static void Clear()
         {
             accounts.Clear();
             customIds.Clear();
@@ -86,6 +135,20 @@ namespace PlayFab
             iosIds.Clear();
             session = null;
             PlayFabCallbackRunner.Clear();
+        }
+
+        // In the file a device id names its account by the account's PlayFab id.
+        private static Dictionary<string, string> Ids(Dictionary<string, Account> ids)
+        {
+            return ids.ToDictionary(pair => pair.Key, pair => pair.Value.playFabId);
+        }
+
+        private static void Restore(Dictionary<string, Account> ids, Dictionary<string, string> saved)
+        {
+            foreach (KeyValuePair<string, string> pair in saved)
+            {
+                ids[pair.Key] = accounts.Find(a => a.playFabId == pair.Value);
+            }
         }
 
         internal static Account CreateAccount()
@@ -206,6 +269,7 @@ namespace PlayFab
                 account = PlayFabStandInServer.CreateAccount();
                 ids[id] = account;
                 created = true;
+                PlayFabStandInServer.Save();
             }
             SignIn(account, created, info, resultCallback);
         }
@@ -313,6 +377,7 @@ namespace PlayFab
             account.username = request.Username;
             account.email = request.Email;
             account.password = request.Password;
+            PlayFabStandInServer.Save();
             Answer(resultCallback, new AddUsernamePasswordResult());
         }
 
@@ -334,6 +399,7 @@ namespace PlayFab
                 return false;
             }
             ids[id] = PlayFabStandInServer.session;
+            PlayFabStandInServer.Save();
             return true;
         }
 
@@ -375,6 +441,7 @@ namespace PlayFab
                 return;
             }
             PlayFabStandInServer.session.displayName = name;
+            PlayFabStandInServer.Save();
             Answer(resultCallback, new UpdateUserTitleDisplayNameResult());
         }
 
@@ -403,6 +470,7 @@ namespace PlayFab
                 }
             }
             account.dataVersion++;
+            PlayFabStandInServer.Save();
             Answer(resultCallback, new UpdateUserDataResult { DataVersion = account.dataVersion });
         }
 
@@ -444,6 +512,7 @@ namespace PlayFab
             {
                 PlayFabStandInServer.session.statistics[update.StatisticName] = update.Value;
             }
+            PlayFabStandInServer.Save();
             Answer(resultCallback, new UpdatePlayerStatisticsResult());
         }
 
@@ -496,14 +565,21 @@ namespace PlayFab
             Fail(errorCallback, "GetTitleData", "The stand-in holds no title data");
         }
 
-        // The stand-in holds no cloud scripts: the function returns an empty JSON object.
+        // GetFreeRubies hands out the server's free-ruby grant once; with none, and for any other function, the
+        // answer is an empty JSON object.
         public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             if (!RequireLogin(errorCallback, "ExecuteCloudScript"))
             {
                 return;
             }
-            Answer(resultCallback, new ExecuteCloudScriptResult { FunctionResult = "{}" });
+            string answer = "{}";
+            if (request.FunctionName == "GetFreeRubies" && PlayFabStandInServer.freeRubies > 0)
+            {
+                answer = "{\"Data\":{\"freeRubies\":{\"Value\":\"" + PlayFabStandInServer.freeRubies + "\"}}}";
+                PlayFabStandInServer.freeRubies = 0;
+            }
+            Answer(resultCallback, new ExecuteCloudScriptResult { FunctionResult = answer });
         }
     }
 }

@@ -18,6 +18,7 @@ public class BootTests
     public static GlobalManager FreshBoot()
     {
         PlayerPrefs.DeleteAll();
+        PlayFab.PlayFabStandInServer.Reset();
         HostGame.Boot();
         HostGame.Wait(5);
         return GlobalManager.Instance;
@@ -27,6 +28,7 @@ public class BootTests
     public static GlobalManager BootOnMap(string save = null)
     {
         PlayerPrefs.DeleteAll();
+        PlayFab.PlayFabStandInServer.Reset();
         PlayerPrefs.SetString("gameSave", save ?? "{\"tS\":" + (int)TutorialStep.Complete + "}");
         HostGame.Boot();
         HostGame.Wait(3);

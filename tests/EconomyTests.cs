@@ -136,7 +136,7 @@ public class EconomyTests
         // Slot 2 unlocks at wave 10; bought at wave 5 it costs min(200, 200 * 6 / 5).
         HostGame.Click("Pin 1-1");
         HostGame.Click("bonus1/buyNowButton");
-        Assert.Contains("unlockBonus/buyText: 200", HostGame.Screen());
+        Assert.Contains("unlockBonus/buyObject/buyText: 200", HostGame.Screen());
         HostGame.Click("unlockBonus/unlockButton");
         Assert.Equal(2, bonuses.activeBonuses.Count);
         Assert.Equal(100, (int)global.GetRubies());

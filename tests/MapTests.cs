@@ -157,6 +157,13 @@ public class MapTests
         HostGame.Frames(4);
         Assert.Contains("profile/currentName: Snailhunter", HostGame.Screen());
         Assert.Contains("leaderboardEntry(Clone)/playername: Snailhunter", HostGame.Screen());
+
+        // The server keeps the account: the next start signs into it and the name stays.
+        Restart();
+        Assert.Equal("Snailhunter", PlayerPrefs.GetString("playerName"));
+        Global.OpenProfile();
+        HostGame.Frames(4);
+        Assert.Contains("leaderboardEntry(Clone)/playername: Snailhunter", HostGame.Screen());
     }
 
     [Fact]
@@ -250,7 +257,12 @@ public class MapTests
         Assert.Equal(TutorialStep.TapTowerSlot, Global.GetTutorialStep());
         Assert.Contains("tutorialKyle4", HostGame.Screen());
 
+        // The slot tap taps no enemy, not even the one the last tap killed.
+        int taps = Singleton<GameStats>.Instance.Taps;
+        string objective = level.GetLevelController().objectiveText.text;
         HostGame.Tap(new Vector2(-2, 1.5f));
+        Assert.Equal(taps, Singleton<GameStats>.Instance.Taps);
+        Assert.Equal(objective, level.GetLevelController().objectiveText.text);
         Assert.Equal(TutorialStep.SelectTower, Global.GetTutorialStep());
         Assert.Contains("tutorialKyle5", HostGame.Screen());
         HostGame.Click("TowerButton(Clone) #2");
@@ -267,6 +279,7 @@ public class MapTests
         }
         Assert.Equal(TutorialStep.Complete, Global.GetTutorialStep());
         Assert.True(Global.gameplayUI.bottomHud.gameObject.activeSelf);
+        Assert.True(Global.gameplayUI.speed.activeSelf && Global.gameplayUI.TapDamage.activeSelf);
         Assert.Contains("waveCompletedPopup/title: Wave 1 completed!", HostGame.Screen());
     }
 
@@ -353,14 +366,15 @@ public class MapTests
     }
 
     [Fact]
-    public void TheServerGrantsNoFreeRubiesAndTheCallCompletes()
+    public void AFreeRubyGrantOnTheServerIsAddedOnceAtLoad()
     {
         BootTests.BootOnMap();
-        bool done = false;
-        Singleton<PlayfabManager>.Instance.GetFreeRubies(r => done = r.FunctionResult.ToString() == "{}");
-        HostGame.Frames(2);
-        Assert.True(done);
         Assert.Equal(new BigInteger(300), Global.GetRubies());
+        PlayFab.PlayFabStandInServer.freeRubies = 25;
+        Restart();
+        Assert.Equal(new BigInteger(325), Global.GetRubies());
+        Restart();
+        Assert.Equal(new BigInteger(325), Global.GetRubies());
         Assert.Equal(0, Debug.errorCount);
     }
 
@@ -393,7 +407,8 @@ public class MapTests
         HostGame.Wait(3);
         Assert.Equal(TutorialStep.TheyBeComing, Global.GetTutorialStep());
         Assert.Equal(level, Global.activeSimulator);
-        Assert.Equal(1, level.CurrentWave);
+        Assert.Equal(1, level.Wave.waveNumber);
+        Assert.Equal(SimulatorState.WavePlaying, level._simulatorState);
         Assert.Contains("tuturialKyle1", HostGame.Screen());
         Global.FinishTutorial();
         HostGame.Wait(3);

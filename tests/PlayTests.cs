@@ -150,6 +150,24 @@ public class PlayTests
     }
 
     [Fact]
+    public void ASplashKillingTheLastTwoCreepsTheWaveNeedsCompletesItOnce()
+    {
+        GlobalManager global = Boot(0, "300", Level("w1l1", 1));
+        GameplaySimulator level = global.simulators[0];
+        int completed = 0;
+        level.OnWaveCompleted.AddListener(s => completed++);
+        Run(level, 3);
+        List<EnemyData> last = level.GetEnemies().Take(2).ToList();
+        last.ForEach(e => e.position = last[0].position);
+        level.WaveStats.numKilled = level.Wave.killsRequired - 1;
+        ProjectileProperties shell = level.towerCollection.GetPrefab(TowerId.TankTurret).GetComponent<TowerController>().projectile;
+        DamageInfo info = new DamageInfo { damage = 100000, projectilesProperties = shell };
+        level.OnProjectileReachedEnemy(new ProjectileData(last[0].position, shell, last[0]) { damage = info });
+        Assert.Equal(1, completed);
+        Assert.Equal(2, level.CurrentWave);
+    }
+
+    [Fact]
     public void TowersPickTargetsByModeAndMovementAndFireTheirKindsOfProjectiles()
     {
         GlobalManager global = Boot(0, "300", Level("w1l1", 1));

@@ -184,6 +184,24 @@ public class TowerTests
     }
 
     [Fact]
+    public void TheLevelStopsWhileTheSellConfirmationIsOpenAndGoesOnAfterCancel()
+    {
+        GameplaySimulator level = EnterLevel();
+        Build(level, slot1, 1);
+        HostGame.Tap(slot1);
+        HostGame.Click("sellButton");
+        HostGame.Frames(2);
+        EnemyData enemy = level.GetEnemies().First();
+        Vector2 at = enemy.position;
+        HostGame.Wait(1);
+        Assert.Equal(at, enemy.position);
+        HostGame.Click("cancelButton");
+        HostGame.Frames(3);
+        Assert.NotEqual(at, enemy.position);
+        Assert.Contains("towerUpgrade", HostGame.Screen());
+    }
+
+    [Fact]
     public void DraggingATowerMovesItToAFreeSlotOrSwapsItWithTheTowerThere()
     {
         GameplaySimulator level = EnterLevel();

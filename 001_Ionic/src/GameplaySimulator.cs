@@ -1074,7 +1074,9 @@ public class GameplaySimulator : MonoBehaviour
     /// </summary>
     void EnemyKilled(EnemyData enemy, DamageInfo info)
     {
-        enemies.Remove(enemy);
+        // A splash or pierce hit goes on past the kill that completed the wave; the enemies that cleared are not killed again.
+        if (!enemies.Remove(enemy))
+            return;
         if (_renderingState == SimulatorRenderingState.Rendering)
         {
             SpawnExplosion(enemy);

@@ -1571,13 +1571,13 @@ public class GlobalManager : Singleton<GlobalManager>
 	}
 
 	/// <summary>
-	/// Puts the first level back to wave 1 and opens it directly with the tutorial reset.
+	/// Starts the first level's wave 1 again and opens it directly with the tutorial reset.
 	/// </summary>
 	public void ResetTutorial()
 	{
 		// Sets the step directly, without going through TriggerTutorialStep.
 		gameSaveData.tutorialStep = (int)TutorialStep.TheyBeComing;
-		simulators[0].CurrentWave = 1;
+		simulators[0].StartWave(1);
 		ShowLevel(simulators[0]);
 	}
 

@@ -23,11 +23,10 @@ public class InputManager : MonoBehaviour
 
     public void CheckEnemyCollision()
     {
+        enemyHits.Clear();
         if (Singleton<GlobalManager>.Instance.GetTutorialStep() == TutorialStep.TapTowerSlot)
             return;
         
-        enemyHits.Clear();
-
         List<EnemyData> enemiesCache = Singleton<GlobalManager>.Instance.activeSimulator.GetEnemies();
 
         for (int i = 0; i < enemiesCache.Count; i++)
