@@ -65,10 +65,10 @@ public class PlayTests
         return level.GetEnemies().First(e => e.id == kind);
     }
 
-    // A bullet of that damage reaching the enemy; true if it died.
-    static bool Hit(GameplaySimulator level, EnemyData enemy, long damage)
+    // A bullet (or the given tower's projectile) of that damage reaching the enemy; true if it died.
+    static bool Hit(GameplaySimulator level, EnemyData enemy, long damage, TowerId tower = TowerId.MicroTurret)
     {
-        ProjectileProperties bullet = level.towerCollection.GetPrefab(TowerId.MicroTurret).GetComponent<TowerController>().projectile;
+        ProjectileProperties bullet = level.towerCollection.GetPrefab(tower).GetComponent<TowerController>().projectile;
         DamageInfo info = new DamageInfo { damage = damage, projectilesProperties = bullet };
         level.OnProjectileReachedEnemy(new ProjectileData(enemy.position, bullet, enemy) { damage = info });
         return !level.GetEnemies().Contains(enemy);
@@ -160,9 +160,7 @@ public class PlayTests
         List<EnemyData> last = level.GetEnemies().Take(2).ToList();
         last.ForEach(e => e.position = last[0].position);
         level.WaveStats.numKilled = level.Wave.killsRequired - 1;
-        ProjectileProperties shell = level.towerCollection.GetPrefab(TowerId.TankTurret).GetComponent<TowerController>().projectile;
-        DamageInfo info = new DamageInfo { damage = 100000, projectilesProperties = shell };
-        level.OnProjectileReachedEnemy(new ProjectileData(last[0].position, shell, last[0]) { damage = info });
+        Hit(level, last[0], 100000, TowerId.TankTurret);
         Assert.Equal(1, completed);
         Assert.Equal(2, level.CurrentWave);
     }
