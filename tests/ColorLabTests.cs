@@ -34,10 +34,13 @@ public class ColorLabTests
         Near(new Color(0.5f, 0f, 0.5f), ColorLab.Lerp(red, blue, 0.5f, ColorLab.LerpMode.RGB));
         Color lab = ColorLab.Lerp(red, blue, 0.5f, ColorLab.LerpMode.Lab);
         Color lch = ColorLab.Lerp(red, blue, 0.5f, ColorLab.LerpMode.Lch);
-        // Lab keeps the midpoint lighter than RGB's dark purple; Lch averages the hue numerically,
-        // so red to blue passes through green.
+        // Lab keeps the midpoint lighter than RGB's dark purple; Lch goes the shorter way round the
+        // hue circle, so red to blue passes through magenta, not green.
         Assert.True(lab.r > 0.7f && lab.b > 0.5f && lab.g < 0.01f, lab.ToString());
-        Assert.True(lch.g > 0.4f && lch.r < 0.01f, lch.ToString());
+        Assert.True(lch.r > 0.5f && lch.b > 0.5f && lch.g < 0.01f, lch.ToString());
+        // A pink (hue 342) and a red (hue 37), either side of hue 0, stay red between them.
+        Color pinkRed = ColorLab.Lerp(new Color(0.8f, 0.1f, 0.6f), new Color(0.9f, 0.1f, 0.1f), 0.5f, ColorLab.LerpMode.Lch);
+        Assert.True(pinkRed.r > 0.7f && pinkRed.g < 0.3f, pinkRed.ToString());
     }
 
     [Fact]

@@ -139,9 +139,11 @@ public static class ColorLab
         // lerp
         float newL = (1 - factor) * L + bL * factor;
         float newc = (1 - factor) * ac + bc * factor;
-        // Hue is blended as a plain number with no wrap, so hues 350 and 10 at factor 0.5 give 180
-        // rather than 0.
-        float newh = (1 - factor) * ah + bh * factor;
+        // Hue goes along the shorter arc, so hues 350 and 10 at factor 0.5 give 0, not 180.
+        float dh = bh - ah;
+        if (dh > 180f) dh -= 360f;
+        else if (dh < -180f) dh += 360f;
+        float newh = ah + dh * factor;
 
         float nta, ntb;
         ch_to_ab(newc, newh, out nta, out ntb);

@@ -167,9 +167,11 @@ public static class ColorLab {
 		float _L, _c, _h;
 		_L = (1f - factor) * a_L + b_L * factor;
 		_c = (1f - factor) * a_c + b_c * factor;
-		// Hue is averaged numerically, not along the shorter arc: 350 and 10 pass through 180,
-		// giving a detour across the hue circle.
-		_h = (1f - factor) * a_h + b_h * factor;
+		// Hue goes along the shorter arc, so 350 and 10 meet at 0, not at 180.
+		float dh = b_h - a_h;
+		if (dh > 180f) dh -= 360f;
+		else if (dh < -180f) dh += 360f;
+		_h = a_h + dh * factor;
 
 		float _a, _b;
 		ch_to_ab(_c, _h, out _a, out _b);
