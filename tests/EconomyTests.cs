@@ -272,6 +272,13 @@ public class EconomyTests
         pack.GetComponent<UIButton>().Click();
         Assert.Equal(400, (int)global.GetRubies());
         Assert.Equal(1, failures);
+
+        // Built again, the shop holds one button a pack.
+        ShopController shop = UnityEngine.Object.FindObjectOfType<ShopController>();
+        shop.GetDataAndBuild();
+        HostGame.Frames(2);
+        Assert.Equal(shop.currentRubiesPacks.Count, shop.rubiesContent.transform.childCount);
+        Assert.Equal(shop.currentCoinsPacks.Count, shop.coinsContent.transform.childCount);
     }
 
     [Fact]

@@ -116,6 +116,8 @@ public class MapTests
         HostGame.Frames(4);
         Assert.Contains("profile/content/leaderboardEntry(Clone)/score: 2", HostGame.Screen());
         Assert.Contains("profile/content/leaderboardEntry(Clone)/position: 1", HostGame.Screen());
+        // The player's row is the first, so the list is scrolled to the top.
+        Assert.Equal(1f, Object.FindObjectOfType<CrownsLeaderboardController>().content.GetComponentInParent<UnityEngine.UI.ScrollRect>().verticalNormalizedPosition);
 
         HostGame.Click("Pin 1-1");
         HostGame.Frames(3);
@@ -229,6 +231,7 @@ public class MapTests
         HostGame.Frames(2);
         HostGame.Click("settingsMenu/soundsToggle");
         Assert.Contains("soundToggle/toggleText: On", HostGame.Screen());
+        Assert.True(Object.FindObjectOfType<SoundManager>().soundsAudioSource.volume > 0f);
     }
 
     [Fact]
@@ -250,6 +253,10 @@ public class MapTests
         }
         Assert.Equal(TutorialStep.GatherCoins, Global.GetTutorialStep());
         Assert.Contains("tutorialKyle3", HostGame.Screen());
+        // A save on pause writes the tutorial's first step to the file but leaves the game on its step.
+        Player.ApplicationPause(true);
+        Player.ApplicationPause(false);
+        Assert.Equal(TutorialStep.GatherCoins, Global.GetTutorialStep());
         for (int i = 0; i < 10 && Global.GetTutorialStep() == TutorialStep.GatherCoins; i++)
         {
             HostGame.Wait(0.5f);
@@ -351,6 +358,16 @@ public class MapTests
         Assert.Equal(quest, loaded.questManager.activeQuests[0].currentValue);
         Assert.Equal(0, Singleton<UpgradesManager>.Instance.instakillLevel);
         Assert.Contains("Pin 1-1/enabledObj/waveNumberText: 4", HostGame.Screen());
+
+        // Saved on pause, with the server's answer; then killed twice after the load, before any save.
+        Player.ApplicationPause(true);
+        HostGame.Frames(2);
+        Player.ApplicationPause(false);
+        HostGame.Boot();
+        HostGame.Wait(3);
+        HostGame.Boot();
+        HostGame.Wait(3);
+        Assert.Equal(4, Global.simulators[0].CurrentWave);
     }
 
     [Fact]

@@ -106,6 +106,11 @@ public class PlayTests
         Hit(two, guardian, 1000);
         Assert.Equal(1500, (int)guardian.hitpoints);
         Assert.Equal(1.2f, guardian.GetSpeed());
+        // With a shield of 0 percent, tower hits go to the hitpoints.
+        (two.enemyCollection.GetPrefab(EnemyId.Guardian).GetComponent<EnemyController>().properties as GuardianProperties).shieldHpPercentageOfGuardianHitpoints = 0;
+        guardian = Spawned(two, EnemyId.Guardian);
+        Hit(two, guardian, 400);
+        Assert.Equal(1100, (int)guardian.hitpoints);
 
         // The Vampire waits regenDelay after a hit, then regenerates.
         EnemyData vampire = Spawned(two, EnemyId.Vampire);
@@ -268,6 +273,8 @@ public class PlayTests
             HostGame.Tap(level.GetEnemies().Last().position);
         }
         Assert.Matches("CreepText\\(Clone\\)/text: (Ouch!|Hey!|Stop it!)", HostGame.Screen());
+        // Creeps drawn from the pool again stay in the ground creeps' draw order range.
+        Assert.All(level.GetEnemies().SelectMany(e => e.enemyVisuals.GetComponentsInChildren<SpriteRenderer>(true)), r => Assert.InRange(r.sortingOrder, 0, 2499));
     }
 
     [Fact]

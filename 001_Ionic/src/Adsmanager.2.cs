@@ -29,7 +29,7 @@ public class Adsmanager : MonoBehaviour
         // the scene.
         this.soundManager = FindObjectOfType<SoundManager>();
 
-        string gameId = this.androidGameId;
+        string gameId = Application.platform == RuntimePlatform.IPhonePlayer ? this.iosGameId : this.androidGameId;
 
         // Initializes only once, and only on platforms where ads are supported.
         if (Advertisement.isSupported && !Advertisement.isInitialized)

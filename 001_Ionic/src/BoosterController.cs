@@ -38,8 +38,7 @@ public class BoosterController : MonoBehaviour
         string timestamp = PlayerPrefs.GetString("booster" + id.ToString());
         if (!string.IsNullOrEmpty(timestamp))
         {
-            // Parses the string written by DateTime.ToString, so reading and writing depend on the
-            // same culture format.
+            // Parses the round-trip (ISO 8601) string written below, which reads back in any culture.
             expireTimestamp = DateTime.Parse(timestamp);
 
             isActive = expireTimestamp > DateTime.Now;
@@ -90,7 +89,7 @@ public class BoosterController : MonoBehaviour
         timer += minutes * 60;
         Singleton<BoosterManager>.Instance.AddBooster(id);
         isActive = true;
-        PlayerPrefs.SetString("booster" + id.ToString(), expireTimestamp.ToString());
+        PlayerPrefs.SetString("booster" + id.ToString(), expireTimestamp.ToString("o"));
 
         AnalyticsEvent.Custom("boosterBought", new System.Collections.Generic.Dictionary<string, object>
         {

@@ -25,12 +25,13 @@ public class BossWaveCompleteController : MonoBehaviour
 
     /// <summary>
     /// Call before showing the panel. Rubies are paid only if a boss spawned; otherwise the reward
-    /// keeps its last value.
+    /// is 0.
     /// </summary>
     public void Init(float timeToRestart)
     {
-        // Reset every call so the bonus percentage is never added twice across waves.
+        // Reset every call so the bonus percentage and an earlier reward are never paid twice across waves.
         bonusReward = 100;
+        reward = 0;
         if (Singleton<GlobalManager>.Instance.activeSimulator.bonusManager.HasActiveBonus(LevelBonusId.WaveReward))
         {
             bonusReward += Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.WaveReward).value;

@@ -47,7 +47,7 @@ public class CameraAspectRatioController : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs before every render, so on narrow screens the size is multiplied again each frame.
+    /// Runs before every render; on narrow screens the size is the design size times the ratio.
     /// </summary>
     void OnPreCull()
     {
@@ -58,7 +58,7 @@ public class CameraAspectRatioController : MonoBehaviour
         var cam = GetComponent<Camera>();
         if (windowaspect < 1.0f)
         {
-            var size = GetComponent<Camera>().orthographicSize;
+            var size = designSize;
             size *= windowaspect;
             GetComponent<Camera>().orthographicSize = size;
         }
@@ -66,9 +66,11 @@ public class CameraAspectRatioController : MonoBehaviour
 
     int ScreenSizeX;
     int ScreenSizeY;
+    float designSize;
 
     void Start()
     {
+        designSize = GetComponent<Camera>().orthographicSize;
         RescaleCamera();
     }
 

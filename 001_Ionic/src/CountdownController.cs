@@ -19,7 +19,7 @@ public class CountdownController : MonoBehaviour
     int tweenId;
     private string text;
 
-    void Start()
+    void Awake()
     {
         _sizeDelta = rectMask.rectTransform.sizeDelta;
         initialized = true;
@@ -33,13 +33,14 @@ public class CountdownController : MonoBehaviour
         completed = false;
         Stop();
         total = time;
-        // After Start, the width saved there is used, so a restart never begins from a half-shrunk
+        // After Awake, the width saved there is used, so a restart never begins from a half-shrunk
         // bar.
         currentSize = (initialized) ? _sizeDelta.x : rectMask.rectTransform.sizeDelta.x;
         float startSize = currentSize;
         // This sets the default ease for every DOTween tween made afterwards, not just this one.
         DOTween.defaultEaseType = Ease.Linear;
-        tweenId = DOTween.To(() => currentSize, x =>
+        tweenId = GetHashCode();
+        DOTween.To(() => currentSize, x =>
         {
             currentSize = x;      
             rectMask.rectTransform.sizeDelta = new Vector2 (currentSize, _sizeDelta.y);
@@ -49,7 +50,7 @@ public class CountdownController : MonoBehaviour
             // total it reads 5s.
             countdownText.text = baseText + Mathf.Clamp(percent * total + 1, 1, 10).ToString("F0") + "s";
         }
-        , 0, time).intId;
+        , 0, time).intId = tweenId;
         
         Invoke("Completed", time);
     }
@@ -61,7 +62,7 @@ public class CountdownController : MonoBehaviour
 
     public void Stop()
     {
-        // Before Start, no tween id has been stored.
+        // Before Awake, no tween has been started.
         if(initialized)
             DOTween.Kill(tweenId, false);
         CancelInvoke();

@@ -46,7 +46,7 @@ public class CrossbowTower : Tower
 
 		if (enemiesInRange == null || enemiesInRange.Count == 0) return;
 
-		// Ascending distance to chest: FirstEnemy takes the last entry and LastEnemy the first.
+		// Ascending distance to chest: FirstEnemy takes the first entry and LastEnemy the last.
 		enemiesInRange.Sort((a, b) => a.GetDistanceToChest().CompareTo(b.GetDistanceToChest()));
 
 		switch (targetingMode) {
@@ -65,11 +65,11 @@ public class CrossbowTower : Tower
 				break;
 			
 			case Towers.TargetingMode.FirstEnemy:
-				target = enemiesInRange[enemiesInRange.Count - 1];
+				target = enemiesInRange[0];
 				break;
 			
 			case Towers.TargetingMode.LastEnemy:
-				target = enemiesInRange[0];
+				target = enemiesInRange[enemiesInRange.Count - 1];
 				break;
 		}
 	}

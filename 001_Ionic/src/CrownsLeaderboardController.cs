@@ -66,9 +66,9 @@ public class CrownsLeaderboardController : MonoBehaviour
             }
         }
 
-        // The player's index over the row count: row 5 of 20 gives 0.25. In a ScrollRect, 0 means
-        // the bottom.
+        // In a ScrollRect, 1 means the top and 0 the bottom: the first row gives 1, row 5 of 21 gives
+        // 0.8, and an empty or one-row list stays at the top.
         content.transform.parent.GetComponentInParent<UnityEngine.UI.ScrollRect>().verticalNormalizedPosition =
-            ((float)mainPlayerPosition) / (entriesData.Count);
+            1f - ((float)mainPlayerPosition) / Mathf.Max(1, entriesData.Count - 1);
     }
 }

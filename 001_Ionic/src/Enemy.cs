@@ -201,20 +201,25 @@ public class Enemy : MonoBehaviour
         else
             DestroyImmediate(gameObject);
 
-        PlayerData.Instance.MakeAchievementProgress("enemiesKilled", 1);
-        if (targetedBy == Towers.TargetType.Air)
-            PlayerData.Instance.MakeAchievementProgress("flyingSquashed", 1);
-        // Boss kills count only when rewarded and on the player's current wave level.
-        if (boss && givesReward && gameManager.currentLevel == PlayerData.Instance.WaveLevel)
-            PlayerData.Instance.MakeAchievementProgress("bossKills", 1);
-        if (gemSpawner)
-            PlayerData.Instance.MakeAchievementProgress("crabsKilled", 1);
-        // Counts a kill made while the enemy was heading for the final waypoint.
-        if (targetWaypoint == waypoints.Count - 1)
-            PlayerData.Instance.MakeAchievementProgress("lastSecondSave", 1);
+        // Only a killed enemy has no HP left; one that escaped at the last waypoint counts no
+        // kill and plays no death sound.
+        if (currentHp.IsNegative || currentHp.IsZero)
+        {
+            PlayerData.Instance.MakeAchievementProgress("enemiesKilled", 1);
+            if (targetedBy == Towers.TargetType.Air)
+                PlayerData.Instance.MakeAchievementProgress("flyingSquashed", 1);
+            // Boss kills count only when rewarded and on the player's current wave level.
+            if (boss && givesReward && gameManager.currentLevel == PlayerData.Instance.WaveLevel)
+                PlayerData.Instance.MakeAchievementProgress("bossKills", 1);
+            if (gemSpawner)
+                PlayerData.Instance.MakeAchievementProgress("crabsKilled", 1);
+            // Counts a kill made while the enemy was heading for the final waypoint.
+            if (targetWaypoint == waypoints.Count - 1)
+                PlayerData.Instance.MakeAchievementProgress("lastSecondSave", 1);
 
-        if (playSound)
-            soundManager.PlayEnemyDied();
+            if (playSound)
+                soundManager.PlayEnemyDied();
+        }
 
         OnDie.Invoke(this);
     }
@@ -270,6 +275,9 @@ public class Enemy : MonoBehaviour
     {
         consecutiveTaps = 0;
         paused = false;
+        stunned = false;
+        stunTimer = 0.0f;
+        towerIgnored = false;
         gemSpawner = spawnsGem;
         waypoints = wp;
         // Scales hpPercentage with three decimals kept; for example hpPercentage 150 and level HP

@@ -49,14 +49,16 @@ public class EnemyController : MonoBehaviour {
 	protected void AssignRandomSortingOrder (EnemyMovementClass movement, bool isBoss)
 	{
 		SpriteRenderer[] renderers = enemyVisuals.GetComponentsInChildren <SpriteRenderer> (true);
+		int previousSortOrder = randSortOrder;
 		randSortOrder = (movement == EnemyMovementClass.Air ? 2500 : 0) + Random.Range (0, 2500);
 		if (isBoss) {
 			randSortOrder = 6000;
 		}
 		foreach (var item in renderers)
 		{
-			// Adds to the order and does not replace it, so child layering is kept.
-			item.sortingOrder += randSortOrder;
+			// Adds to the order and does not replace it, so child layering is kept; the offset of
+			// the object's last use is taken off first.
+			item.sortingOrder += randSortOrder - previousSortOrder;
 			item.sortingLayerName = "enemies";
 			// Leaves health bar sprites untinted, since their color shows health.
 			if(item.transform.parent.GetComponent<HealthBarController>() == null)

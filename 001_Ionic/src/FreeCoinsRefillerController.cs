@@ -133,12 +133,13 @@ public class FreeCoinsRefillerController : MonoBehaviour
                 
             TimeSpan deltaTime = fullRefillTime - DateTime.Now;
 
-            NotificationManager.SendWithAppIcon(deltaTime, notificationTitle, notificationMessage, new Color(0, 0.5f, 0), NotificationIcon.Bell);
+            PlayerPrefs.SetInt("_shopNotificationId", NotificationManager.SendWithAppIcon(deltaTime, notificationTitle, notificationMessage, new Color(0, 0.5f, 0), NotificationIcon.Bell));
         }
     }
 
     private void CheckForLocalNotifications()
     {
-        NotificationManager.CancelAll();
+        // Cancels only this pouch's own reminder, so other components' reminders survive.
+        NotificationManager.Cancel(PlayerPrefs.GetInt("_shopNotificationId"));
     }
 }

@@ -71,11 +71,11 @@ public class FreeTowerUpgrade : MonoBehaviour
                 TimeSpan deltaTime = time.AddSeconds(upgradeTimeout) - DateTime.Now;
 
                 //2h15m, 12m31s... etc
-                if (deltaTime.Hours > 1)
+                if (deltaTime.Hours >= 1)
                 {
                     upgradeText.text = deltaTime.Hours.ToString() + "h" + deltaTime.Minutes.ToString() + "m";
                 }
-                else if (deltaTime.Minutes > 1)
+                else if (deltaTime.Minutes >= 1)
                 {
                     upgradeText.text = deltaTime.Minutes.ToString() + "m" + deltaTime.Seconds.ToString() + "s";
                 }
@@ -110,7 +110,7 @@ public class FreeTowerUpgrade : MonoBehaviour
         if(!localNotification)
             return;
             
-        // Clears every scheduled notification in the app, including those set by other
+        // Clears only this upgrade's own scheduled notification, not those set by other
         // controllers.
         CheckForLocalNotifications();
         
@@ -125,13 +125,13 @@ public class FreeTowerUpgrade : MonoBehaviour
                 var time = DateTime.Parse(val);
                 TimeSpan deltaTime = time.AddSeconds(upgradeTimeout) - DateTime.Now;
 
-                NotificationManager.SendWithAppIcon(deltaTime, notificationTitle, notificationMessage, new Color(0, 0.5f, 0), NotificationIcon.Bell);
+                PlayerPrefs.SetInt(upgradeName + "_notificationId", NotificationManager.SendWithAppIcon(deltaTime, notificationTitle, notificationMessage, new Color(0, 0.5f, 0), NotificationIcon.Bell));
             }
         }
     }
     
     private void CheckForLocalNotifications()
     {
-        NotificationManager.CancelAll();
+        NotificationManager.Cancel(PlayerPrefs.GetInt(upgradeName + "_notificationId"));
     }
 }

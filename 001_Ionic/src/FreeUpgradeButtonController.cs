@@ -67,7 +67,7 @@ public class FreeUpgradeButtonController : MonoBehaviour
                 TimeSpan timeRemaining = time.AddSeconds(upgradeTimeout) - DateTime.Now;
 
 				//2h15m, 12m31s... etc
-				if(timeRemaining.Hours > 1)
+				if(timeRemaining.Hours >= 1)
 				{
 					timerText.text = timeRemaining.Hours.ToString()+"h"+timeRemaining.Minutes.ToString()+"m";
 				}

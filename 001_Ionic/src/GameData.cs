@@ -28,8 +28,8 @@ public class GameData : MonoBehaviour, ISaveData
     private long coins;
 
     /// <summary>
-    /// Timestamps are held as strings so they go into JSON as-is; the getter parses with the
-    /// current culture, so a string written under another culture may fail to parse.
+    /// Timestamps are held as strings so they go into JSON as-is; they are written in the
+    /// round-trip (ISO 8601) format, which the getter parses in any culture.
     /// </summary>
     public System.DateTime IdleIncomeTimestamp
     {
@@ -41,7 +41,7 @@ public class GameData : MonoBehaviour, ISaveData
         {
             // Setting a timestamp always raises the event, even when the value is unchanged,
             // unlike the numeric setters.
-            idleIncomeTimestamp = value.ToString();
+            idleIncomeTimestamp = value.ToString("o");
             if (OnGameDataUpdated != null)
             {
                 OnGameDataUpdated();
@@ -57,7 +57,7 @@ public class GameData : MonoBehaviour, ISaveData
         }
         set
         {
-            freeUpgradeTimestamp = value.ToString();
+            freeUpgradeTimestamp = value.ToString("o");
             if (OnGameDataUpdated != null)
             {
                 OnGameDataUpdated();
@@ -73,7 +73,7 @@ public class GameData : MonoBehaviour, ISaveData
         }
         set
         {
-            adUpgradeTimestamp = value.ToString();
+            adUpgradeTimestamp = value.ToString("o");
             if (OnGameDataUpdated != null)
             {
                 OnGameDataUpdated();
@@ -92,7 +92,7 @@ public class GameData : MonoBehaviour, ISaveData
         }
         set
         {
-            moneyAdTimestamp = value.ToString();
+            moneyAdTimestamp = value.ToString("o");
             if (OnGameDataUpdated != null)
             {
                 OnGameDataUpdated();
@@ -108,7 +108,7 @@ public class GameData : MonoBehaviour, ISaveData
         }
         set
         {
-            gemAdTimestamp = value.ToString();
+            gemAdTimestamp = value.ToString("o");
             if (OnGameDataUpdated != null)
             {
                 OnGameDataUpdated();
@@ -316,13 +316,13 @@ public class GameData : MonoBehaviour, ISaveData
         damage = baseValues.baseDamage;
         // A default DateTime means MinValue, so the elapsed time is huge and the free upgrade and
         // ads are available at once.
-        freeUpgradeTimestamp = new System.DateTime().ToString();
-        adUpgradeTimestamp = new System.DateTime().ToString();
-        moneyAdTimestamp = new System.DateTime().ToString();
-        gemAdTimestamp = new System.DateTime().ToString();
+        freeUpgradeTimestamp = new System.DateTime().ToString("o");
+        adUpgradeTimestamp = new System.DateTime().ToString("o");
+        moneyAdTimestamp = new System.DateTime().ToString("o");
+        gemAdTimestamp = new System.DateTime().ToString("o");
         // Idle income starts counting from now, so a new player gets no backlog of offline
         // earnings.
-        idleIncomeTimestamp = System.DateTime.Now.ToString();
+        idleIncomeTimestamp = System.DateTime.Now.ToString("o");
         towerList = new List<TowerData>();
     }
 
@@ -339,11 +339,11 @@ public class GameData : MonoBehaviour, ISaveData
         kills = 0;
         tutorialDone = false;
         damage = baseValues.baseDamage;
-        freeUpgradeTimestamp = new System.DateTime().ToString();
-        adUpgradeTimestamp = new System.DateTime().ToString();
-        moneyAdTimestamp = new System.DateTime().ToString();
-        gemAdTimestamp = new System.DateTime().ToString();
-        idleIncomeTimestamp = System.DateTime.Now.ToString();
+        freeUpgradeTimestamp = new System.DateTime().ToString("o");
+        adUpgradeTimestamp = new System.DateTime().ToString("o");
+        moneyAdTimestamp = new System.DateTime().ToString("o");
+        gemAdTimestamp = new System.DateTime().ToString("o");
+        idleIncomeTimestamp = System.DateTime.Now.ToString("o");
         towerList = new List<TowerData>();
     }
 
@@ -418,13 +418,13 @@ public class GameData : MonoBehaviour, ISaveData
     }
 
     /// <summary>
-    /// Erase runs first so that a missing or empty save leaves fresh defaults instead of stale
-    /// values.
+    /// The save is read before Erase, which deletes its key; Erase then leaves fresh defaults, so
+    /// a missing or empty save does not keep stale values.
     /// </summary>
     public void LoadFromPlayerPrefs()
     {
-        Erase();
         string json = PlayerPrefs.GetString("gamedata");
+        Erase();
         if (!System.String.IsNullOrEmpty(json))
         {
             JSONObject obj = new JSONObject(json);
@@ -436,11 +436,11 @@ public class GameData : MonoBehaviour, ISaveData
             obj.GetField(out maxLevel, "maxLevel", 1);
             obj.GetField(out kills, "kills", 0);
             obj.GetField(out tutorialDone, "tutorialDone", false);
-            obj.GetField(out freeUpgradeTimestamp, "freeUpgrade", new System.DateTime().ToString());
-            obj.GetField(out adUpgradeTimestamp, "adUpgrade", new System.DateTime().ToString());
-            obj.GetField(out moneyAdTimestamp, "moneyUpgrade", new System.DateTime().ToString());
-            obj.GetField(out gemAdTimestamp, "gemAd", new System.DateTime().ToString());
-            obj.GetField(out idleIncomeTimestamp, "idleIncome", System.DateTime.Now.ToString());
+            obj.GetField(out freeUpgradeTimestamp, "freeUpgrade", new System.DateTime().ToString("o"));
+            obj.GetField(out adUpgradeTimestamp, "adUpgrade", new System.DateTime().ToString("o"));
+            obj.GetField(out moneyAdTimestamp, "moneyUpgrade", new System.DateTime().ToString("o"));
+            obj.GetField(out gemAdTimestamp, "gemAd", new System.DateTime().ToString("o"));
+            obj.GetField(out idleIncomeTimestamp, "idleIncome", System.DateTime.Now.ToString("o"));
             // Assumes "towers" is present whenever the JSON is not empty; a save without it makes
             // towers_json null and the next line throws.
             JSONObject towers_json = obj.GetField("towers");
@@ -488,11 +488,11 @@ public class GameData : MonoBehaviour, ISaveData
                 obj.GetField(out maxLevel, "maxLevel", 1);
                 obj.GetField(out kills, "kills", 0);
                 obj.GetField(out tutorialDone, "tutorialDone", false);
-                obj.GetField(out freeUpgradeTimestamp, "freeUpgrade", new System.DateTime().ToString());
-                obj.GetField(out adUpgradeTimestamp, "adUpgrade", new System.DateTime().ToString());
-                obj.GetField(out idleIncomeTimestamp, "idleIncome", System.DateTime.Now.ToString());
-                obj.GetField(out moneyAdTimestamp, "moneyUpgrade", new System.DateTime().ToString());
-                obj.GetField(out gemAdTimestamp, "gemAd", new System.DateTime().ToString());
+                obj.GetField(out freeUpgradeTimestamp, "freeUpgrade", new System.DateTime().ToString("o"));
+                obj.GetField(out adUpgradeTimestamp, "adUpgrade", new System.DateTime().ToString("o"));
+                obj.GetField(out idleIncomeTimestamp, "idleIncome", System.DateTime.Now.ToString("o"));
+                obj.GetField(out moneyAdTimestamp, "moneyUpgrade", new System.DateTime().ToString("o"));
+                obj.GetField(out gemAdTimestamp, "gemAd", new System.DateTime().ToString("o"));
                 JSONObject towers_json = obj.GetField("towers");
                 towerList = new List<TowerData>();
                 if (towers_json.list != null)

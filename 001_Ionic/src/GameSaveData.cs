@@ -45,8 +45,8 @@ public class GameSaveData
 		// Saved as a string, since BigInteger has no JSON number form here.
 		data.AddField ("r", rubies.ToString ());
 		data.AddField ("c", crowns);
-		// Saved in the current culture's format. DateTime.Parse reads it back in the same way.
-		data.AddField ("lastPlayTimestamp", lastPlayTimestamp.ToString());
+		// Saved in the round-trip (ISO 8601) format, which DateTime.Parse reads back in any culture.
+		data.AddField ("lastPlayTimestamp", lastPlayTimestamp.ToString("o"));
 		data.AddField ("tS", tutorialStep);
 		data.AddField ("tC", tutorialCrowns);
 		JSONObject lvlArr = new JSONObject ();

@@ -407,10 +407,10 @@ public class GameplaySimulator : MonoBehaviour
             levelSaveData.secondsToCollect = Singleton<GlobalManager>.Instance.settings.idleIncomeSecondsForCollect;
 
         // With no stored timestamp, the first collection is scheduled one full interval from now.
-        // The timestamp is kept as a string from DateTime.ToString and read back with
-        // DateTime.Parse, so both sides depend on the same culture format.
+        // The timestamp is kept as a string in the round-trip (ISO 8601) format, which
+        // DateTime.Parse reads back in any culture.
         if(data.idleIncomeCollectTimestamp == null)
-            levelSaveData.idleIncomeCollectTimestamp = System.DateTime.Now.AddSeconds(GetSecondsToCollect()).ToString();
+            levelSaveData.idleIncomeCollectTimestamp = System.DateTime.Now.AddSeconds(GetSecondsToCollect()).ToString("o");
         else
             levelSaveData.idleIncomeCollectTimestamp = data.idleIncomeCollectTimestamp;
 
@@ -554,7 +554,7 @@ public class GameplaySimulator : MonoBehaviour
             // The interval is truncated to int here, so a fractional collection time loses its
             // fraction in the remainder.
             double timeLeftUntilTimestamp = timeDifference - (numCollections * (int)GetSecondsToCollect());
-            levelSaveData.idleIncomeCollectTimestamp = System.DateTime.Now.AddSeconds(GetSecondsToCollect() - timeLeftUntilTimestamp).ToString();
+            levelSaveData.idleIncomeCollectTimestamp = System.DateTime.Now.AddSeconds(GetSecondsToCollect() - timeLeftUntilTimestamp).ToString("o");
 
             // Income above the time cap is paid at a reduced percentage. Example: cap 3600 s, 60 s
             // per collection and 100 collections pending. The first 60 collections pay in full,
@@ -597,7 +597,7 @@ public class GameplaySimulator : MonoBehaviour
 
             OnIdleIncome.Invoke(GetIdleIncome(), this);
 
-            levelSaveData.idleIncomeCollectTimestamp = System.DateTime.Now.AddSeconds(GetSecondsToCollect() - timeLeftUntilTimestamp).ToString();
+            levelSaveData.idleIncomeCollectTimestamp = System.DateTime.Now.AddSeconds(GetSecondsToCollect() - timeLeftUntilTimestamp).ToString("o");
         }
     }
 
@@ -650,6 +650,7 @@ public class GameplaySimulator : MonoBehaviour
                     }
                     projectiles.Remove(projectiles[i]);
                 }
+                i--;
             }
         }
     }
@@ -791,7 +792,10 @@ public class GameplaySimulator : MonoBehaviour
                 enemies[i].UpdateVisuals();
             }
             if (hitEnd)
+            {
                 OnEnemyReachedEnd(enemies[i]);
+                i--;
+            }
         }
     }
 
@@ -1277,11 +1281,15 @@ public class GameplaySimulator : MonoBehaviour
             Camera.main.targetTexture = texture;
             Camera.main.Render();
 
+            UnityEngine.RenderTexture.active = texture;
             Texture2D image = new Texture2D(Camera.main.pixelWidth, Camera.main.pixelHeight);
             image.ReadPixels(new Rect(0, 0, texture.width, texture.height), 0, 0);
             image.Apply();
             System.IO.File.WriteAllBytes(Application.dataPath + "/picture5886.png", image.EncodeToPNG());
+            UnityEngine.RenderTexture.active = null;
             Camera.main.targetTexture = null;
+            Destroy(texture);
+            Destroy(image);
         }
     }
     #endregion
@@ -1310,7 +1318,7 @@ public class GameplaySimulator : MonoBehaviour
             return;
 
         levelSaveData.started = true;
-        levelSaveData.idleIncomeCollectTimestamp = System.DateTime.Now.AddSeconds(GetSecondsToCollect()).ToString();
+        levelSaveData.idleIncomeCollectTimestamp = System.DateTime.Now.AddSeconds(GetSecondsToCollect()).ToString("o");
 
         StartWave(CurrentWave);
     }

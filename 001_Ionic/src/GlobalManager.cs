@@ -408,7 +408,8 @@ public class GlobalManager : Singleton<GlobalManager>
 		PlayerPrefs.SetString("gameSave", json.ToString());
 
 		// The freshly built snapshot replaces the in-memory save, so later reads of gameSaveData
-		// see the same values that were just written.
+		// see the same values that were just written; an unfinished tutorial keeps its current step.
+		data.tutorialStep = gameSaveData.tutorialStep;
 		gameSaveData = data;
 		Singleton<PlayfabManager>.Instance.SavePlayerProgress(json.ToString()); 
 	}
@@ -656,7 +657,9 @@ public class GlobalManager : Singleton<GlobalManager>
 
 		// The local save is removed once it has been read, so a local copy exists again only after
 		// the next Save call, such as on pause, on quit, after a wave or on returning to the map.
+		// Its data version goes with it, so a start before that Save fetches the server's copy again.
 		PlayerPrefs.DeleteKey("gameSave");
+		PlayerPrefs.DeleteKey("dataVersion");
 	}
 
 	public void AddRubies(int num)

@@ -6,6 +6,10 @@ public class Goldmine : Tower {
         gameManager.EnemyTookDamageTrigger.AddListener(EnemyTookDamage);
     }
 
+	void OnDestroy () {
+		if (gameManager != null) gameManager.EnemyTookDamageTrigger.RemoveListener(EnemyTookDamage);
+	}
+
 	/// <summary>
 	/// Pays out whenever an enemy is damaged by a tower on a cell directly next to this mine, one
 	/// step horizontally or vertically; diagonal neighbours do not count.

@@ -25,7 +25,8 @@ public class GuardianData : EnemyData
         // Shield HP is a percentage of the Guardian's HP: 1000 HP at 150 gives 1500 shield.
         this.shieldHp = this.hitpoints * (this.properties as GuardianProperties).shieldHpPercentageOfGuardianHitpoints / 100;
         this.maxShieldHp = this.shieldHp;
-        this.shieldUp = true;
+        // A shield of 0 percent (or one that rounds to 0) is down from the start.
+        this.shieldUp = this.shieldHp > 0;
         this.shieldPercentage = 1.0f;
     }
 

@@ -16,9 +16,8 @@ public class HeatSeeker : Tower {
 		var enemies = new List<Enemy>();
 		enemies.Add(target);
 		
-		var enemiesList = enemiesInRange;
-		// Removes chosen enemies from enemiesInRange itself, not from a copy, so the shared list
-		// is changed.
+		// Chosen enemies are removed from a copy, so the tower's enemiesInRange is left intact.
+		var enemiesList = new List<Enemy>(enemiesInRange);
 		enemiesList.Remove(target);
 		
 		if (enemiesList.Count > 0) {

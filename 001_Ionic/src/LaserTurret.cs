@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Numerics;
 using Towers;
 using UnityEngine;
+using Vector2 = UnityEngine.Vector2;
 
 
 /// <summary>
@@ -84,8 +85,8 @@ public class LaserTurret : Tower {
         if (enemiesInRange == null || enemiesInRange.Count == 0)
             return;
 
-        // The sort is ascending by distance to the chest, so FirstEnemy takes the last (largest
-        // distance) and LastEnemy the first. HP ties keep the earlier one, since the comparisons
+        // The sort is ascending by distance to the chest, so FirstEnemy takes the first (smallest
+        // distance) and LastEnemy the last. HP ties keep the earlier one, since the comparisons
         // are strict.
         enemiesInRange.Sort((a, b) => a.GetDistanceToChest().CompareTo(b.GetDistanceToChest()));
         switch (targetingMode) {
@@ -106,10 +107,10 @@ public class LaserTurret : Tower {
                 });
                 break;
             case TargetingMode.FirstEnemy:
-                target = enemiesInRange[enemiesInRange.Count - 1];
+                target = enemiesInRange[0];
                 break;
             case TargetingMode.LastEnemy:
-                target = enemiesInRange[0];
+                target = enemiesInRange[enemiesInRange.Count - 1];
                 break;
         }
         // A freshly chosen target restarts the ramp from the tower's current damage.

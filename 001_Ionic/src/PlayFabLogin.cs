@@ -211,6 +211,13 @@ public class PlayFabLogin : MonoBehaviour
 		// screens show the restored values instead of the old ones.
 		PlayFabClientAPI.GetUserData(request, r =>
 		{
+			// A player who never uploaded has no "playerData" key, so there is nothing to restore.
+			if (r.Data == null || !r.Data.ContainsKey("playerData"))
+			{
+				refs.cloudSavingText.text = "Restoring failed!";
+				Invoke("HideSavingText", 2f);
+				return;
+			}
 			Debug.Log(r.Data["playerData"].Value.ToString());
 			PlayerData.Instance.LoadPlayerDataFromJson(r.Data["playerData"].Value.ToString());
 

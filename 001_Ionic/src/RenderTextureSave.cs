@@ -34,6 +34,7 @@ public class RenderTextureSave : MonoBehaviour
 		// the screen again.
 		RenderTexture.active = null;
 		GetComponent<Camera>().targetTexture = null;
+		Destroy(rt);
 
 		Color[] pixels = screenShot.GetPixels(0, 0, screenShot.width, screenShot.height,0);
 		for(int i = 0; i < pixels.Length; i++)
@@ -50,6 +51,7 @@ public class RenderTextureSave : MonoBehaviour
 
 		byte[] bytes = screenShot.EncodeToPNG();
 		System.IO.File.WriteAllBytes(OurTempSquareImageLocation(), bytes);
+		Destroy(screenShot);
 	}
 
 	private string OurTempSquareImageLocation()

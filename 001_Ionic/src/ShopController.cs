@@ -55,11 +55,11 @@ public class ShopController : MonoBehaviour
 
     private void BuildShopUI()
     {
-        foreach (Transform t in rubiesContent.transform)
+        for (int t = rubiesContent.transform.childCount - 1; t >= 0; t--)
         {
             // DestroyImmediate removes old buttons right away, so rebuilt buttons are not mixed
-            // with stale ones in the same frame.
-            GameObject.DestroyImmediate(t.gameObject);
+            // with stale ones in the same frame; going backwards skips none of them.
+            GameObject.DestroyImmediate(rubiesContent.transform.GetChild(t).gameObject);
         }
         for (int i = 0; i < currentRubiesPacks.Count; i++)
         {
@@ -84,9 +84,9 @@ public class ShopController : MonoBehaviour
 
         // A new list each build, so controllers from destroyed buttons are dropped.
         coinControllers = new List<CoinPackController>();
-        foreach (Transform t in coinsContent.transform)
+        for (int t = coinsContent.transform.childCount - 1; t >= 0; t--)
         {
-            GameObject.DestroyImmediate(t.gameObject);
+            GameObject.DestroyImmediate(coinsContent.transform.GetChild(t).gameObject);
         }
         for (int i = 0; i < currentCoinsPacks.Count; i++)
         {

@@ -58,7 +58,7 @@ public class SoundManager : Singleton<SoundManager>
         {
             PlayerPrefs.SetInt("sound", 1);
 
-            soundsAudioSource.volume = 0;
+            soundsAudioSource.volume = volume;
             UIManager.Soundy.masterVolume = volume;
 
             var settingsToggle = Singleton<GlobalManager>.Instance.gameplayUI.soundToggle.GetComponent<SettingsToggle>();

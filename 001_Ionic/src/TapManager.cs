@@ -241,29 +241,28 @@ public class TapManager : MonoBehaviour {
 					}
 				}
 			}
-
-			// This runs inside the per-collider loop, so the bookkeeping is repeated for every
-			// collider under the tap; enemies drop out of lastTapped only on a tap that hits at
-			// least one enemy.
-			if (newlyTapped.Count > 0) {
-				// reset consecutive taps on enemies missed during previous tap
-				lastTapped.RemoveAll(e => {
-					if (newlyTapped.Contains(e)) {
-						return false;
-					} else {
-						e.consecutiveTaps = 0;
-						return true;
-					}
-				});
-
-				// remember enemies hit by this tap
-				newlyTapped.ForEach(e => {
-					if (!lastTapped.Contains(e)) {
-						lastTapped.Add(e);
-					}
-				});
-			}
 		});
+
+		// Runs once after every collider under the tap is handled; enemies drop out of lastTapped
+		// only on a tap that hits at least one enemy.
+		if (newlyTapped.Count > 0) {
+			// reset consecutive taps on enemies missed during previous tap
+			lastTapped.RemoveAll(e => {
+				if (newlyTapped.Contains(e)) {
+					return false;
+				} else {
+					e.consecutiveTaps = 0;
+					return true;
+				}
+			});
+
+			// remember enemies hit by this tap
+			newlyTapped.ForEach(e => {
+				if (!lastTapped.Contains(e)) {
+					lastTapped.Add(e);
+				}
+			});
+		}
 	}
 
 	public IEnumerator SpawnTapImage(Vector3 location, float delay = 0f) {

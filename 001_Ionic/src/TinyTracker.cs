@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class TinyTracker : Tower {
     public GameObject missile;
-    bool rotate = false;
+    bool rotate = true;
 
     protected override void Fire () {
         base.Fire ();

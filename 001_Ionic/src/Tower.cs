@@ -5,6 +5,9 @@ using System.Numerics;
 using Towers;
 using UnityEngine;
 using UnityEngine.Events;
+using Quaternion = UnityEngine.Quaternion;
+using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
 
 /// <summary>
 /// Base tower: targets, aims and fires each frame, scales damage, range and cost per level, and
@@ -186,13 +189,10 @@ public class Tower : MonoBehaviour {
     }
 
     /// <summary>
-    /// Scales the whole running total by the upgrade factor, then adds the bonus.
+    /// Adds the cost step of the level just reached, as GetTotalValue sums it.
     /// </summary>
     void UpgradeTotalCost () {
-        // 100 * 1.5 = 150
-        totalValue = totalValue * (long) ((1 + upgradeMultiplier) * 1000);
-        totalValue = totalValue / 1000; // 15000 / 1000 = 15
-        totalValue += (BigInteger) upgradeBonus;
+        totalValue += GetUpgradeCostForLevel (towerLevel);
     }
 
     /// <summary>
@@ -416,9 +416,9 @@ public class Tower : MonoBehaviour {
 
     public BigInteger GetDamageForLevel (long lvl) {
         BigInteger tmp = (BigInteger) baseDamage;
-        // The prefix decrement gives lvl - 1 rounds, so levels 0 and 1 both return baseDamage.
-        // With 50 and multiplier 0.8, level 2 gives 50 * 1800 / 1000 = 90.
-        while (--lvl > 0) {
+        // Compounds once per level, as Upgrade does, so level 0 returns baseDamage. With 50 and
+        // multiplier 0.8, level 1 gives 50 * 1800 / 1000 = 90.
+        while (lvl-- > 0) {
             // 50 * 1.8 = 90.000 / 1000 = 90
             tmp = tmp * (long) ((1 + damageMultiplier) * 1000);
             tmp = tmp / 1000;
@@ -480,8 +480,8 @@ public class Tower : MonoBehaviour {
         if (enemiesInRange == null || enemiesInRange.Count == 0)
             return;
 
-        // The sort is ascending by distance to the chest. FirstEnemy takes the last element and
-        // LastEnemy the first, and HP ties keep the earlier one.
+        // The sort is ascending by distance to the chest. FirstEnemy takes the first element and
+        // LastEnemy the last, and HP ties keep the earlier one.
         enemiesInRange.Sort ((a, b) => a.GetDistanceToChest ().CompareTo (b.GetDistanceToChest ()));
         switch (targetingMode) {
             case TargetingMode.LowestHp:
@@ -501,10 +501,10 @@ public class Tower : MonoBehaviour {
                 });
                 break;
             case TargetingMode.FirstEnemy:
-                target = enemiesInRange[enemiesInRange.Count - 1];
+                target = enemiesInRange[0];
                 break;
             case TargetingMode.LastEnemy:
-                target = enemiesInRange[0];
+                target = enemiesInRange[enemiesInRange.Count - 1];
                 break;
         }
     }
@@ -597,7 +597,9 @@ public class Tower : MonoBehaviour {
             vertices.Add (rotation * vertices[vertices.Count - 1]);
         }
 
-        rangeMesh = new Mesh ();
+        if (rangeMesh == null)
+            rangeMesh = new Mesh ();
+        rangeMesh.Clear ();
         rangeMesh.vertices = vertices.ToArray ();
         rangeMesh.triangles = indices.ToArray ();
     }

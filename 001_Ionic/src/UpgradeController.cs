@@ -58,7 +58,7 @@ public class UpgradeController : MonoBehaviour
             }
             else
             {
-                 cost.text = upgrades[level].price.ToString();
+                 cost.text = upgrades[Mathf.Min(level + 1, upgrades.Count - 1)].price.ToString();
                  current.text = upgrades[level].chance.ToString() + "%";
 
                 // Gain is the step to the next tier, e.g. chances 5 and 8 show +3%; the last tier

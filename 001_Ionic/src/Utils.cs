@@ -48,7 +48,7 @@ public static class Utils
 
                 if (val.Length > 0)
                 {
-                    var diff = pair.Key.ToString().Length - val.Length;
+                    var diff = pair.Key.ToString().Length - 1 - val.Length;
                     for (int j = 0; j < diff; j++)
                     {
                         val = val.Insert(0, "0");

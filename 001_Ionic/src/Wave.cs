@@ -18,8 +18,8 @@ public class Wave
 
     public bool IsBoss()
     {
-        // Returns true when the rule type is not Boss.
-        return rules[ruleNumber].waveType != WaveRule.WaveType.Boss ? true : false;
+        // Returns true when the rule type is Boss.
+        return rules[ruleNumber].waveType == WaveRule.WaveType.Boss ? true : false;
     }
 }
 

@@ -179,6 +179,16 @@ namespace UnityEngine
             return current;
         }
 
+        public int childCount
+        {
+            get { return children.Count; }
+        }
+
+        public Transform GetChild(int index)
+        {
+            return children[index];
+        }
+
         // Index-based like Unity's enumerator: removing the current child while iterating skips the next one.
         public IEnumerator GetEnumerator()
         {
