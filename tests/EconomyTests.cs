@@ -108,6 +108,11 @@ public class EconomyTests
         Assert.NotSame(easy, replacement);
         Assert.Equal(0, replacement.difficulty);
         Assert.DoesNotContain(level.questManager.activeQuests.Skip(1), q => q.id == replacement.id);
+
+        // A level unlocked while only one quest is open to it gets that one quest.
+        GlobalManager.Instance.settings.quests.quests.ForEach(q => q.levelUnlock = q.id == QuestId.SquashCreeps ? 0 : 99);
+        GlobalManager.Instance.AddCrowns(1);
+        Assert.Equal(new[] { QuestId.SquashCreeps }, GlobalManager.Instance.simulators[1].questManager.activeQuests.Select(q => q.id));
     }
 
     [Fact]

@@ -104,12 +104,12 @@ public class BBGun : Tower {
 				break;
 			
 			case Towers.TargetingMode.FirstEnemy:
-				// FirstEnemy takes the enemy farthest from the chest and LastEnemy the closest.
-				target = enemiesInRange[enemiesInRange.Count - 1];
+				// FirstEnemy takes the enemy closest to the chest and LastEnemy the farthest.
+				target = enemiesInRange[0];
 				break;
 			
 			case Towers.TargetingMode.LastEnemy:
-				target = enemiesInRange[0];
+				target = enemiesInRange[enemiesInRange.Count - 1];
 				break;
 		}
 	}

@@ -17,7 +17,8 @@ public class ChangePlayerNameController : MonoBehaviour
 
     public void ChangeName()
     {
-        // Sends the typed text as it stands, without any check.
+        // Sends the typed text as it stands; the untouched "..." placeholder is no name.
+        if (inputNewName.text == "...") return;
         Singleton<PlayfabManager>.Instance.UpdateName(inputNewName.text);
     }
 }

@@ -46,7 +46,8 @@ public class CoinController : MonoBehaviour
 		{
 			Vector2 mousPos = new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x,
 				Camera.main.ScreenToWorldPoint(Input.mousePosition).y);
-			if (GetComponent<BoxCollider2D>().OverlapPoint(mousPos))
+			// A coin already flying to the counter is not tapped again.
+			if (IsInvoking("Move") && GetComponent<BoxCollider2D>().OverlapPoint(mousPos))
 			{
 				// Stops the timed move from sending it again.
 				CancelInvoke("Move");

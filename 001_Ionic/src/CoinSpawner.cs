@@ -13,7 +13,7 @@ public class CoinSpawner : MonoBehaviour
     const float defaultDelay = 0.05f;
     public void Spawn(Transform parent, Vector2 startPos, Transform target, float delay = defaultDelay)
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < numSpawns; i++)
         {
             ObjectPool pool = PoolManager.GetPool(prefab);
             GameObject obj = pool.GetObject();
@@ -28,11 +28,11 @@ public class CoinSpawner : MonoBehaviour
                 obj.transform.DOMove(target.position, 0.2f).OnComplete(() =>
                 {
                     // Each coin goes back to the pool as soon as it arrives. The pulse then grows
-                    // the target to 1.2 and returns the coins icon to 1.
+                    // the target to 1.2 and returns it to 1.
                     pool.ReturnObject(obj);
                     target.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.1f).OnComplete(() =>
                     {
-                        Singleton<GlobalManager>.Instance.gameplayUI.coinsImage.transform.DOScale(new Vector3(1f, 1f, 1f), 0.1f);
+                        target.DOScale(new Vector3(1f, 1f, 1f), 0.1f);
                     });
                 }).SetEase(Ease.InOutSine);
             }).SetDelay(delay * i);

@@ -152,6 +152,7 @@ public class EnemyController : MonoBehaviour {
 			suppColor.r = 0.5f;
 			DOTween.To (() => item.color, x => item.color = x, suppColor, 0.1f);
 		}
+		CancelInvoke ("ReversFrost");
 		Invoke ("ReversFrost", duration);
 	}
 

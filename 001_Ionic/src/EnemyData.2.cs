@@ -128,6 +128,8 @@ public class EnemyData
                 }
                 return false;
             }
+            // No forward step while knocked back.
+            return false;
         }
         position = Vector2.MoveTowards(position, waypoints[targetWaypointIndex].position, time * GetSpeed() * frostSpeedModifier);
         // Snap within 0.01 to avoid creeping toward the point forever.

@@ -9,6 +9,7 @@ public class EnemyDeathController : MonoBehaviour
     {
         particles.Clear();
         particles.Play();
+        CancelInvoke("ReturnToPool");
         Invoke("ReturnToPool", 2.0f);
     }
 
@@ -19,7 +20,7 @@ public class EnemyDeathController : MonoBehaviour
 
     private void Update()
     {
-        if(Input.GetMouseButton(1))
+        if(Input.GetMouseButtonDown(1))
         {
             Restart();
         }

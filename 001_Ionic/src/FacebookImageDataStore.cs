@@ -19,9 +19,8 @@ public class FacebookImageDataStore
             pictureDictionary = new Dictionary<string, Sprite>();
         }
 
-        // The pivot is passed as half the pixel size, e.g. (25, 25) for a 50x50 texture;
-        // Sprite.Create reads pivot as normalized, so this is not a centre pivot.
-        pictureDictionary[id] = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(tex.width / 2, tex.height / 2));
+        // Sprite.Create reads the pivot as normalized, so (0.5, 0.5) is the centre.
+        pictureDictionary[id] = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 
         if (UpdateHandler != null)
         {

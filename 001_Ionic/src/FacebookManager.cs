@@ -181,6 +181,7 @@ public class FacebookManager : MonoBehaviour
         Texture2D tex = new Texture2D(50, 50);
 
         www.LoadImageIntoTexture(tex);
+        www.Dispose();
 
         imageDataStore.AddImage(id, tex);
     }
@@ -193,6 +194,7 @@ public class FacebookManager : MonoBehaviour
         Texture2D tex = new Texture2D(50, 50);
 
         www.LoadImageIntoTexture(tex);
+        www.Dispose();
 
         imageDataStore.AddImage(id, tex);
 

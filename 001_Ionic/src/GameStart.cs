@@ -15,12 +15,12 @@ public class GameStart : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        StartCoroutine(LoadYourAsyncScene());
-
         isLoading = true;
         currentValue = 0;
         timer = 0;
         target = 100;
+
+        StartCoroutine(LoadYourAsyncScene());
     }
 
     IEnumerator LoadYourAsyncScene()
@@ -28,10 +28,10 @@ public class GameStart : MonoBehaviour
         AsyncOperation asyncLoad = SceneManager.LoadSceneAsync("level1");
 
         // Wait until the asynchronous scene fully loads
+        timer = 0;
         while (!asyncLoad.isDone)
         {
             target = (long) (asyncLoad.progress * 100);
-            timer = 0;
             yield return null;
         }
     }

@@ -844,9 +844,10 @@ public class GlobalManager : Singleton<GlobalManager>
 
 		if (state != GlobalState.Level)
 		{
-			if (levelId != null)
+			if (levelId != null && freshUnlock != null)
 			{
 				ShowPregamePopup(freshUnlock);
+				freshUnlock = null;
 			}
 			return;
 		}
@@ -1240,8 +1241,8 @@ public class GlobalManager : Singleton<GlobalManager>
 		gameplayUI.shop.Show();
 		if (callback != null)
 		{
-			// A null callback keeps the previous close callback, which then fires again on the
-			// next CloseShop.
+			// A null callback keeps the previous close callback until the next CloseShop, which
+			// fires it once and clears it.
 			closeShopCallback = callback;
 		}
 	}
@@ -1252,6 +1253,7 @@ public class GlobalManager : Singleton<GlobalManager>
 		if (closeShopCallback != null)
 		{
 			closeShopCallback.Invoke();
+			closeShopCallback = null;
 		}
 	}
 

@@ -137,7 +137,7 @@ public class PlayfabManager : Singleton<PlayfabManager>
             playerName = result.InfoResultPayload.PlayerProfile.DisplayName;
         }
 
-        if (result.InfoResultPayload.AccountInfo.PrivateInfo.Email != null)
+        if (result.InfoResultPayload?.AccountInfo?.PrivateInfo?.Email != null)
         {
             loggedIn = true;
             email = result.InfoResultPayload.AccountInfo.PrivateInfo.Email;
@@ -191,6 +191,7 @@ public class PlayfabManager : Singleton<PlayfabManager>
                 if (result.Leaderboard.Count == 0)
                 {
                     SubmitCrowns();
+                    callback(new List<LeaderboardEntryData>());
                     return;
                 }
 
@@ -213,7 +214,7 @@ public class PlayfabManager : Singleton<PlayfabManager>
 
                 callback(entries);
             },
-            error => Debug.Log(error.ToString()));
+            error => { Debug.Log(error.ToString()); callback(new List<LeaderboardEntryData>()); });
     }
 
     public void SubmitCrowns()
@@ -337,7 +338,8 @@ public class PlayfabManager : Singleton<PlayfabManager>
             {
                 if (result.Leaderboard.Count == 0)
                 {
-                    SubmitCrowns();
+                    SubmitLevelScore(levelId, 1);
+                    callback(new List<LeaderboardEntryData>());
                     return;
                 }
 
@@ -361,7 +363,7 @@ public class PlayfabManager : Singleton<PlayfabManager>
 
                 callback(entries);
             },
-            error => Debug.Log(error.ToString()));
+            error => { Debug.Log(error.ToString()); callback(new List<LeaderboardEntryData>()); });
     }
 
     public void SavePlayerProgress(string json)
@@ -383,7 +385,7 @@ public class PlayfabManager : Singleton<PlayfabManager>
 
         PlayFabClientAPI.UpdateUserData(request,
             r => { PlayerPrefs.SetString("dataVersion", r.DataVersion.ToString()); },
-            error => { });
+            DebugError);
     }
 
     public void GetPlayerProgress(Action r)
@@ -414,7 +416,12 @@ public class PlayfabManager : Singleton<PlayfabManager>
                 GetUserDataSuccess(result);
                 r();
             },
-            DebugError);
+            error =>
+            {
+                // The game goes on with the local save.
+                DebugError(error);
+                r();
+            });
     }
 
     public void GetUserDataSuccess(PlayFab.ClientModels.GetUserDataResult r)

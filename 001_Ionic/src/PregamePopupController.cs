@@ -75,8 +75,8 @@ public class PregamePopupController : MonoBehaviour
             // of idx.
             int index_capture=idx;
             bonusUIControllers[idx].rerollButton.GetComponent<UIButton>().OnClick.AddListener(() => {ReRoll(index_capture);});
-            // This listener is added without clearing first, so repeated Init calls stack extra
-            // tooltip handlers.
+            // Cleared first, as the reroll button is, so repeated Init calls stack no tooltip handlers.
+            bonusUIControllers[idx].GetComponent<UIButton>().OnClick.RemoveAllListeners();
             bonusUIControllers[idx].GetComponent<UIButton>().OnClick.AddListener(() => { ShowTooltip(simulator.bonusManager.activeBonuses[index_capture].bonusId); });
         }
         // The loop body indexes with idx, which is incremented at the bottom, so idx and i move

@@ -31,9 +31,9 @@ public class QuestFactory : Singleton<QuestFactory>
             for (int j = 0; j < simulator.levelData.spawners[i].spawnRules.rules.Count; j++)
             {
                 SpawnRule rule = simulator.levelData.spawners[i].spawnRules.rules[j];
-                // Uses strict "<" here, while enemy choice below uses "<=", so an air enemy
-                // unlocking this very wave does not enable the flying quest.
-                if (rule.levelUnlock < simulator.CurrentWave)
+                // Uses "<=", as enemy choice below does, so an air enemy unlocking this very wave
+                // enables the flying quest.
+                if (rule.levelUnlock <= simulator.CurrentWave)
                 {
                     if (simulator.enemyCollection.GetPrefab(rule.enemyId).GetComponent<EnemyController>().properties.movement == EnemyMovementClass.Air)
                         hasAirEnemy = true;

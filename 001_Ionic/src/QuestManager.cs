@@ -49,13 +49,12 @@ public class QuestManager
             if (easyQuest != null)
                 activeQuests.Add(easyQuest);
             
-            // Each later quest bans the earlier ids so the three differ. easyQuest.id is read
-            // without a null check, so this throws if no easy quest was generated.
-            Quest mediumQuest = Singleton<QuestFactory>.Instance.GetQuest(collection, sim, 1, new List<QuestId>{ easyQuest.id });
+            // Each later quest bans the ids of the quests generated before it, so the three differ.
+            Quest mediumQuest = Singleton<QuestFactory>.Instance.GetQuest(collection, sim, 1, activeQuests.ConvertAll(q => q.id));
             if (mediumQuest != null)
                 activeQuests.Add(mediumQuest);
 
-            Quest hardQuest = Singleton<QuestFactory>.Instance.GetQuest(collection, sim, 2, new List<QuestId> { easyQuest.id , mediumQuest.id});
+            Quest hardQuest = Singleton<QuestFactory>.Instance.GetQuest(collection, sim, 2, activeQuests.ConvertAll(q => q.id));
             if (hardQuest != null)
                 activeQuests.Add(hardQuest);
         }

@@ -71,9 +71,9 @@ public class TapDamage
         {
             if (!isFull)
             {
-                // Whole charges plus the timer fraction over max: 2 charges, timer 1.5 of 3, max 5
-                // gives (2 + 0.5) / 5 = 0.5.
-                uiController.fill.fillAmount = ((float)(currentCapacity) + (timer / properties.timeToRefill)) / ((float)GetMaxCapacity());
+                // Whole charges plus the refilled part of the next one over max; the timer counts
+                // down, so 2 charges, 1 s left of 3, max 5 gives (2 + 2/3) / 5 = 0.53.
+                uiController.fill.fillAmount = ((float)(currentCapacity) + (1 - timer / properties.timeToRefill)) / ((float)GetMaxCapacity());
             }
             else
             {

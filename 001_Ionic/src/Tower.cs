@@ -597,9 +597,10 @@ public class Tower : MonoBehaviour {
             vertices.Add (rotation * vertices[vertices.Count - 1]);
         }
 
-        if (rangeMesh == null)
-            rangeMesh = new Mesh ();
-        rangeMesh.Clear ();
+        // The mesh of the last call is released before a new one is made.
+        if (rangeMesh != null)
+            Destroy (rangeMesh);
+        rangeMesh = new Mesh ();
         rangeMesh.vertices = vertices.ToArray ();
         rangeMesh.triangles = indices.ToArray ();
     }

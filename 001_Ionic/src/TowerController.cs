@@ -102,6 +102,9 @@ public class TowerController : MonoBehaviour
             vertices.Add(rot * vertices[vertices.Count - 1]);
         }
 
+        // The mesh of the last enable is released before a new one is made.
+        if (rangeMesh != null)
+            Destroy (rangeMesh);
         rangeMesh = new Mesh ();
         rangeMesh.vertices = (vertices.ToArray());
         rangeMesh.triangles = (triangles.ToArray());

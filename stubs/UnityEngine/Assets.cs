@@ -445,7 +445,7 @@ namespace UnityEngine
     }
 
     // Never reaches the network: done at once, with an error.
-    public sealed class WWW
+    public sealed class WWW : IDisposable
     {
         public WWW(string url)
         {
@@ -457,6 +457,10 @@ namespace UnityEngine
         public string error => "No network in the stand-in player";
 
         public void LoadImageIntoTexture(Texture2D texture)
+        {
+        }
+
+        public void Dispose()
         {
         }
     }

@@ -561,6 +561,11 @@ namespace UnityEngine
         {
             Engine.CancelInvokes(this, methodName);
         }
+
+        public bool IsInvoking(string methodName)
+        {
+            return Engine.invokes.Exists(e => ReferenceEquals(e.owner, this) && e.name == methodName && !e.removed);
+        }
     }
 
     public class ScriptableObject : Object
