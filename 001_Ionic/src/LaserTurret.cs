@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Numerics;
 using Towers;
 using UnityEngine;
-using Vector2 = UnityEngine.Vector2;
 
 
 /// <summary>

@@ -1,8 +1,5 @@
 using System.Numerics;
 using UnityEngine;
-using Quaternion = UnityEngine.Quaternion;
-using Vector2 = UnityEngine.Vector2;
-using Vector3 = UnityEngine.Vector3;
 
 /// <summary>
 /// Accelerates in flight and adds damage in proportion to the distance flown, once that exceeds

@@ -5,9 +5,6 @@ using System.Numerics;
 using Towers;
 using UnityEngine;
 using UnityEngine.Events;
-using Quaternion = UnityEngine.Quaternion;
-using Vector2 = UnityEngine.Vector2;
-using Vector3 = UnityEngine.Vector3;
 
 /// <summary>
 /// Base tower: targets, aims and fires each frame, scales damage, range and cost per level, and
