@@ -31,8 +31,7 @@ public static class ColorLab {
 		float g = (float)((c32 >> 16) & 0xFF) / 255;
 		float _b = (float)((c32 >> 8) & 0xFF) / 255;
 		float _a = (float)(c32 & 0xFF) / 255;
-		Color c = new Color(r, g, _b, _a);
-		return c;
+		return new Color(r, g, _b, _a);
 	}
 		
 	private static void RGB_to_Lab( Color c, out float _L, out float _a, out float _b) {
@@ -149,9 +148,9 @@ public static class ColorLab {
 		Lab_to_RGB(_L, _a, _b, out _R, out _G, out _B);
 
 		// Alpha is blended linearly, independent of the colour space.
-		float a_aa = (1f - factor) * a.a + b.a * factor;
+		float alpha = (1f - factor) * a.a + b.a * factor;
 
-		return new Color(_R, _G, _B, a_aa);
+		return new Color(_R, _G, _B, alpha);
 	}
 
 	//LCh-Lerp using C#
