@@ -255,7 +255,7 @@ public class GameplaySimulator : MonoBehaviour
         data.id = id;
         data.slot = slot.id;
         // The uId is kept in the save, and quest data also stores uIds.
-        data.uId = (uint)UnityEngine.Random.Range(0, 4294967295);
+        data.uId = (uint)UnityEngine.Random.Range(0, uint.MaxValue);
 
         GameObject towerPrefab = towerCollection.GetPrefab(data);
         data.properties = towerPrefab.GetComponent<TowerController>().properties;
@@ -279,8 +279,7 @@ public class GameplaySimulator : MonoBehaviour
 
         if (_renderingState == SimulatorRenderingState.Rendering)
         {
-            GameObject towerUi = GameObject.Instantiate(towerPrefab);
-            data.towerVisuals = towerUi;
+            data.towerVisuals = GameObject.Instantiate(towerPrefab);
             data.towerVisuals.transform.SetParent(GetLevelController().GetSlotForId(slot.id), false);
             data.position = levelData.GetTowerSlot(slot.id).position;
             GetLevelController().GetSlotForId(slot.id).GetComponent<TowerSlot>().GetFreeGraphics().SetActive(false);
@@ -337,8 +336,7 @@ public class GameplaySimulator : MonoBehaviour
 
         if (_renderingState == SimulatorRenderingState.Rendering)
         {
-            GameObject towerUi = GameObject.Instantiate(towerPrefab);
-            data.towerVisuals = towerUi;
+            data.towerVisuals = GameObject.Instantiate(towerPrefab);
             data.towerVisuals.transform.SetParent(GetLevelController().GetSlotForId(data.slot), false);           
         }
         data.position = levelData.GetTowerSlot(data.slot).position;
@@ -621,7 +619,7 @@ public class GameplaySimulator : MonoBehaviour
         if (_simulatorState == SimulatorState.WavePlaying)
         {
 
-            float time = (float)deltaTime * _gameplaySpeed;
+            float time = deltaTime * _gameplaySpeed;
             UpdateProjectiles(time);
             UpdateEnemies(time);
             UpdateTowers(time);
@@ -1245,8 +1243,7 @@ public class GameplaySimulator : MonoBehaviour
             GameObject prefab = towerCollection.GetPrefab(towers[i]);
             if (prefab != null)
             {
-                GameObject towerUi = GameObject.Instantiate(prefab);
-                towers[i].towerVisuals = towerUi;
+                towers[i].towerVisuals = GameObject.Instantiate(prefab);
                 towers[i].towerVisuals.transform.SetParent(GetLevelController().GetSlotForId(towers[i].slot), false);
                 GetLevelController().GetSlotForId(towers[i].slot).GetComponent<TowerSlot>().GetFreeGraphics().SetActive(false);
             }
@@ -1509,7 +1506,7 @@ public class GameplaySimulator : MonoBehaviour
         {
             ObjectPool pool = PoolManager.GetPool(visualsCollection.mapTextPrefab);
             GameObject textGO = pool.GetObject();
-            position.z = -2;
+            position.z = DepthConstants.mapTextZ;
             textGO.transform.position = position;
             textGO.GetComponent<MapTextController>().Init(pool, text);
         }
@@ -1595,10 +1592,10 @@ public class GameplaySimulator : MonoBehaviour
     void SpawnCoin(Vector3 position, BigInteger reward, bool spareChange = false, bool spawnDouble = true)
     {       
         ObjectPool pool = PoolManager.GetPool(visualsCollection.coinPrefab);
-        GameObject goGO = pool.GetObject();
-        goGO.transform.position = position;
-        goGO.transform.SetParent(GetLevelController().enemiesContainer.transform);
-        goGO.GetComponent<CoinController>().Init(pool, Singleton<GlobalManager>.Instance.gameplayUI.coinsImage, reward, false, spareChange);
+        GameObject coinGO = pool.GetObject();
+        coinGO.transform.position = position;
+        coinGO.transform.SetParent(GetLevelController().enemiesContainer.transform);
+        coinGO.GetComponent<CoinController>().Init(pool, Singleton<GlobalManager>.Instance.gameplayUI.coinsImage, reward, false, spareChange);
 
         if(spawnDouble && Singleton<BoosterManager>.Instance.IsBoosterActive(BoosterId.MoreCreepCoins))
         {
@@ -1612,10 +1609,10 @@ public class GameplaySimulator : MonoBehaviour
     void SpawnRuby(Vector3 position)
     {
         ObjectPool pool = PoolManager.GetPool(visualsCollection.rubyPrefab);
-        GameObject goGO = pool.GetObject();
-        goGO.transform.position = position;
-        goGO.transform.SetParent(GetLevelController().enemiesContainer.transform);
-        goGO.GetComponent<CoinController>().Init(pool, Singleton<GlobalManager>.Instance.gameplayUI.rubiesImage, 1, true, false);
+        GameObject rubyGO = pool.GetObject();
+        rubyGO.transform.position = position;
+        rubyGO.transform.SetParent(GetLevelController().enemiesContainer.transform);
+        rubyGO.GetComponent<CoinController>().Init(pool, Singleton<GlobalManager>.Instance.gameplayUI.rubiesImage, 1, true, false);
     }
 
     /// <summary>
@@ -1663,7 +1660,7 @@ public class GameplaySimulator : MonoBehaviour
                 p2 = enemy.waypoints[segment].position;
             }
         }
-        endpos = Vector2.MoveTowards(p1, p2, (float)UnityEngine.Random.Range(0f, Vector2.Distance(p1, p2)));
+        endpos = Vector2.MoveTowards(p1, p2, UnityEngine.Random.Range(0f, Vector2.Distance(p1, p2)));
 
         go.GetComponent<TeleportController>().Init(pool, endpos, segment, enemy);
     }
