@@ -24,7 +24,7 @@ public class GameLoader : MonoBehaviour {
 	private int tweenId;
 	void Start () {
 		// Keeps the screen on during a long sign-in.
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		Login ();
 		debugText.text = "loading cannons";
 	}

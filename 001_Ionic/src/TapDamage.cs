@@ -73,7 +73,7 @@ public class TapDamage
             {
                 // Whole charges plus the refilled part of the next one over max; the timer counts
                 // down, so 2 charges, 1 s left of 3, max 5 gives (2 + 2/3) / 5 = 0.53.
-                uiController.fill.fillAmount = ((float)(currentCapacity) + (1 - timer / properties.timeToRefill)) / ((float)GetMaxCapacity());
+                uiController.fill.fillAmount = (currentCapacity + (1 - timer / properties.timeToRefill)) / GetMaxCapacity();
             }
             else
             {
