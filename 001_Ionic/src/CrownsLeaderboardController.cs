@@ -41,8 +41,7 @@ public class CrownsLeaderboardController : MonoBehaviour
         int mainPlayerPosition = 0;
         for (int i = 0; i < entriesData.Count; i++)
         {
-            var n = Instantiate(playerEntryPrefab, content.transform);
-            var entry = n.GetComponent<PlayerCrownLeaderboardEntry>();
+            var entry = Instantiate(playerEntryPrefab, content.transform).GetComponent<PlayerCrownLeaderboardEntry>();
 
             entries.Add(entry);
 

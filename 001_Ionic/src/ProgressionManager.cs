@@ -11,7 +11,7 @@ public class ProgressionManager : MonoBehaviour
     public System.Numerics.BigInteger hitpoints;
     private System.Numerics.BigInteger _waveNumber;
 
-    public void SetWave(System.Numerics.BigInteger num)
+    public void SetWave(System.Numerics.BigInteger waveNumber)
     {
     }
 }

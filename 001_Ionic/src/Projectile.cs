@@ -37,13 +37,12 @@ public class Projectile : MonoBehaviour {
             return;
         }
         if (target && target.currentHp > 0) {
-            Vector3 dir = Vector3.MoveTowards (transform.position, target.transform.position, speed * Time.deltaTime * gameManager.globalSpeedMultiplier);
+            Vector3 nextPosition = Vector3.MoveTowards (transform.position, target.transform.position, speed * Time.deltaTime * gameManager.globalSpeedMultiplier);
 
             Vector3 difference = target.transform.position - transform.position;
             // The -90 offset is there because the sprite points along its local +Y.
             float rotationZ = Mathf.Atan2 (difference.y, difference.x) * Mathf.Rad2Deg - 90;
-            Quaternion q = Quaternion.AngleAxis (rotationZ, Vector3.forward);
-            transform.rotation = q;
+            transform.rotation = Quaternion.AngleAxis (rotationZ, Vector3.forward);
 
             // A hit counts within 0.5 units. Damage is dealt once and the object then returns to
             // the pool.
@@ -53,7 +52,7 @@ public class Projectile : MonoBehaviour {
                 }
                 pool.ReturnObject (gameObject);
             } else
-                transform.position = dir;
+                transform.position = nextPosition;
         } else {
             target = null;
         }
@@ -76,7 +75,6 @@ public class Projectile : MonoBehaviour {
         // This starting orientation lasts only until the first LateUpdate with a live target,
         // which re-aims it.
         float rotationZ = (135 + Mathf.Atan2 (difference.y, difference.x)) * Mathf.Rad2Deg;
-        Quaternion q = Quaternion.AngleAxis (rotationZ, Vector3.forward);
-        transform.rotation = q;
+        transform.rotation = Quaternion.AngleAxis (rotationZ, Vector3.forward);
     }
 }

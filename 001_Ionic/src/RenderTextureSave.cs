@@ -56,7 +56,6 @@ public class RenderTextureSave : MonoBehaviour
 
 	private string OurTempSquareImageLocation()
 	{
-		string filename = Application.dataPath + "/p.png";
-		return filename;
+		return Application.dataPath + "/p.png";
 	}
 }
