@@ -390,7 +390,7 @@ public class GlobalManager : Singleton<GlobalManager>
 		data.lastPlayTimestamp = System.DateTime.Now;
 		// An unfinished tutorial is always written back as its first step, so a player who leaves
 		// mid-tutorial restarts it from the beginning on the next launch.
-		data.tutorialStep = gameSaveData.tutorialStep != (int)TutorialStep.Complete ? (int)TutorialStep.TheyBeComing : (int)gameSaveData.tutorialStep;
+		data.tutorialStep = gameSaveData.tutorialStep != (int)TutorialStep.Complete ? (int)TutorialStep.TheyBeComing : gameSaveData.tutorialStep;
 		data.tutorialCrowns = gameSaveData.tutorialCrowns;
 
 		// Level progress is saved only once the tutorial is complete; during the tutorial the
@@ -649,7 +649,7 @@ public class GlobalManager : Singleton<GlobalManager>
 					if (freeRubies.HasField("Value"))
 					{
 						long addRubies = Int64.Parse(freeRubies.GetField("Value").str);
-						AddRubies((BigInteger)addRubies);
+						AddRubies(addRubies);
 					}
 				}
 			}
@@ -662,14 +662,14 @@ public class GlobalManager : Singleton<GlobalManager>
 		PlayerPrefs.DeleteKey("dataVersion");
 	}
 
-	public void AddRubies(int num)
+	public void AddRubies(int amount)
 	{
-		AddRubies((BigInteger)num);
+		AddRubies((BigInteger)amount);
 	}
 
-	public void AddRubies(BigInteger num)
+	public void AddRubies(BigInteger amount)
 	{
-		gameSaveData.rubies = gameSaveData.rubies + num;
+		gameSaveData.rubies = gameSaveData.rubies + amount;
 		gameplayUI.rubies.SetNumber(gameSaveData.rubies);
 
 		OnRubiesChanged.Invoke();
@@ -1181,12 +1181,12 @@ public class GlobalManager : Singleton<GlobalManager>
 	public void BossKilled(GameplaySimulator simulator)
 	{
 		// A boss kill gives one crown, plus the booster's value while MoreCrowns is active.
-		int num = 1;
+		int crowns = 1;
 		if (Singleton<BoosterManager>.Instance.IsBoosterActive(BoosterId.MoreCrowns))
 		{
-			num += (int)Singleton<GlobalManager>.Instance.settings.boosterData.GetValueForId(BoosterId.MoreCrowns);
+			crowns += (int)Singleton<GlobalManager>.Instance.settings.boosterData.GetValueForId(BoosterId.MoreCrowns);
 		}
-		AddCrowns(num);
+		AddCrowns(crowns);
 	}
 
 	public void OpenQuests()
@@ -1291,8 +1291,7 @@ public class GlobalManager : Singleton<GlobalManager>
 		Vector3 position = gameplayUI.tapacitor.transform.position;
 		// Moves the tapacitor indicator to the tapped enemy's screen height and leaves its
 		// horizontal position as it was.
-		float mid = Camera.main.WorldToScreenPoint(enemy.position).y;
-		position.y = mid;
+		position.y = Camera.main.WorldToScreenPoint(enemy.position).y;
 		gameplayUI.tapacitor.transform.position = position;
 		foreach (var tween in gameplayUI.tapacitor.GetComponentsInChildren<DOTweenAnimation>())
 		{
@@ -1337,9 +1336,9 @@ public class GlobalManager : Singleton<GlobalManager>
 	/// Crowns drive level unlocks, so each change rechecks the unlocks and refreshes every pin's
 	/// requirement.
 	/// </summary>
-	public void AddCrowns(int num)
+	public void AddCrowns(int amount)
 	{
-		gameSaveData.crowns = gameSaveData.crowns + num;
+		gameSaveData.crowns = gameSaveData.crowns + amount;
 		gameplayUI.bossKills.text = gameSaveData.crowns.ToString();
 		CheckLevelUnlock();
 		UpdateCrownRequirements();
