@@ -66,18 +66,18 @@ public class Grid : MonoBehaviour
         {
             for (int y = 0; y < sizeY; y++)
             {
-                GameObject obj = Instantiate(cellPrefab);
+                GameObject cellObject = Instantiate(cellPrefab);
                 
                 // AddPrefabs looks cells up by this exact "(x,y)" name.
-                obj.name = "(" + x.ToString() + "," + y.ToString() + ")";
+                cellObject.name = "(" + x.ToString() + "," + y.ToString() + ")";
                 
-                obj.transform.parent = grid.transform;
+                cellObject.transform.parent = grid.transform;
 
-                obj.transform.localPosition = new Vector3(x,  y, 0.0f);
+                cellObject.transform.localPosition = new Vector3(x,  y, 0.0f);
 
                 // Requires cellPrefab to carry a Cell component, otherwise this is null and the
                 // next line throws.
-                Cell cell = obj.GetComponent<Cell>();
+                Cell cell = cellObject.GetComponent<Cell>();
                 cell.x = x;
                 cell.y = y;
                 if (y == 0 || y == sizeY - 1 || x == sizeX - 1 || (x == 0 && y != 1) || (y == 2 && x < sizeX - 2) || (y == 4 && x > 2 && x < 5) || ((y == 3 && x == 4)))
@@ -101,19 +101,19 @@ public class Grid : MonoBehaviour
                 Cell cell = grid.transform.Find("(" + x.ToString() + "," + y.ToString() + ")").GetComponent<Cell>();
                 if (cell.type == Cell.CellType.Road)
                 {
-                    GameObject obj = Instantiate(roadPrefab);
-                    obj.transform.parent = cell.gameObject.transform;
-                    obj.transform.localPosition = Vector3.zero;
+                    GameObject road = Instantiate(roadPrefab);
+                    road.transform.parent = cell.gameObject.transform;
+                    road.transform.localPosition = Vector3.zero;
                 }
                 if (cell.type == Cell.CellType.Free)
                 {
                     // Free cells get a random tower prefab; each prefab needs a SpriteRenderer and
                     // a child named "selector".
-                    GameObject obj = Instantiate(towerPrefabs[Random.Range(0, towerPrefabs.Count)]);
-                    cell._renderer = obj.GetComponent<SpriteRenderer>();
-                    cell.selector = obj.transform.Find("selector").gameObject;
-                    obj.transform.parent = cell.gameObject.transform;
-                    obj.transform.localPosition = Vector3.zero;
+                    GameObject tower = Instantiate(towerPrefabs[Random.Range(0, towerPrefabs.Count)]);
+                    cell._renderer = tower.GetComponent<SpriteRenderer>();
+                    cell.selector = tower.transform.Find("selector").gameObject;
+                    tower.transform.parent = cell.gameObject.transform;
+                    tower.transform.localPosition = Vector3.zero;
                 }
             }
         }

@@ -24,39 +24,39 @@ public class ObjectPool
         free.RemoveAll(o => o == null);
         inUse.RemoveAll(o => o == null);
 
-        GameObject obj;
+        GameObject instance;
         if (free.Count > 0)
         {
-            obj = free[free.Count - 1];
+            instance = free[free.Count - 1];
             free.RemoveAt(free.Count - 1);
         }
         else if (limit > 0 && inUse.Count >= limit)
         {
-            obj = inUse[0];
+            instance = inUse[0];
             inUse.RemoveAt(0);
-            obj.SetActive(false);
+            instance.SetActive(false);
         }
         else
         {
-            obj = Object.Instantiate(prefab);
+            instance = Object.Instantiate(prefab);
         }
 
-        obj.SetActive(true);
+        instance.SetActive(true);
         if (limit > 0)
         {
-            inUse.Add(obj);
+            inUse.Add(instance);
         }
-        return obj;
+        return instance;
     }
 
-    public void ReturnObject(GameObject obj)
+    public void ReturnObject(GameObject instance)
     {
-        if (obj == null || free.Contains(obj))
+        if (instance == null || free.Contains(instance))
         {
             return;
         }
-        inUse.Remove(obj);
-        obj.SetActive(false);
-        free.Add(obj);
+        inUse.Remove(instance);
+        instance.SetActive(false);
+        free.Add(instance);
     }
 }
