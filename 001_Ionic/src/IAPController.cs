@@ -64,7 +64,7 @@ public class IAPController : MonoBehaviour
             
             if(price != null)
             {
-                bool needToReplaceFont = true;
+                bool fontHasAllCharacters = true;
                 string priceStr = product.metadata.localizedPriceString;
                 for (int i = 0; i < priceStr.Length; i++)
                 {
@@ -72,11 +72,11 @@ public class IAPController : MonoBehaviour
 
                     if (!price.font.HasCharacter(currentChar))
                     {
-                        needToReplaceFont = false;
+                        fontHasAllCharacters = false;
                     }
                 }
 
-                if (!needToReplaceFont)
+                if (!fontHasAllCharacters)
                 {
                     price.font = arialFont;
                 }

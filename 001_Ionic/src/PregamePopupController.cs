@@ -176,8 +176,8 @@ public class PregamePopupController : MonoBehaviour
     public void OpenLeaderboard()
     {
         Singleton<GlobalManager>.Instance.gameplayUI.levelLeaderboard.Show();
-        var l = Singleton<GlobalManager>.Instance.gameplayUI.levelLeaderboard.GetComponent<LevelLeaderboard>();
-        l.Init(simulator.levelData.levelId);
-        l.title.text = simulator.mapDisplayName;
+        var leaderboard = Singleton<GlobalManager>.Instance.gameplayUI.levelLeaderboard.GetComponent<LevelLeaderboard>();
+        leaderboard.Init(simulator.levelData.levelId);
+        leaderboard.title.text = simulator.mapDisplayName;
     }
 }

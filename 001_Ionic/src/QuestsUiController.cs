@@ -31,17 +31,17 @@ public class QuestsUiController : MonoBehaviour
         // Stops at whichever runs out first, so extra quests with no row are not shown.
         for (int i = 0; i < simulator.questManager.activeQuests.Count && i < questControllers.Count; i++)
         {
-            Quest q = simulator.questManager.activeQuests[i];
+            Quest quest = simulator.questManager.activeQuests[i];
             questControllers[i].gameObject.SetActive(true);
-            questControllers[i].questText.text = q.questText;
+            questControllers[i].questText.text = quest.questText;
             // Progress text is capped at the requirement, so a quest at 12 of 10 shows 10.
-            questControllers[i].questProgressText.text = Mathf.Min(q.template.requirement[q.difficulty], q.currentValue).ToString();
+            questControllers[i].questProgressText.text = Mathf.Min(quest.template.requirement[quest.difficulty], quest.currentValue).ToString();
             // Fill is capped at 1; for example 5 of 20 gives 0.25.
-            questControllers[i].questFill.fillAmount = Mathf.Min(1, (float)q.currentValue / (float)q.template.requirement[q.difficulty]);
+            questControllers[i].questFill.fillAmount = Mathf.Min(1, (float)quest.currentValue / (float)quest.template.requirement[quest.difficulty]);
             questControllers[i].doubleButton.SetActive(false);
             // Base reward is the quest's enemy reward times the template reward for its
             // difficulty.
-            BigInteger reward = q.enemyReward * q.template.reward[q.difficulty];
+            BigInteger reward = quest.enemyReward * quest.template.reward[quest.difficulty];
             if (simulator.bonusManager.HasActiveBonus(LevelBonusId.QuestReward))
             {
                 // Bonus value is a percentage; with value 50, a reward of 200 becomes 200 * 150 /
@@ -50,7 +50,7 @@ public class QuestsUiController : MonoBehaviour
             }
             questControllers[i].collectText.SetNumber(reward);
             questControllers[i].rewardValue.SetNumber(reward);
-            if (q.currentValue >= q.template.requirement[q.difficulty])
+            if (quest.currentValue >= quest.template.requirement[quest.difficulty])
             {
                 questControllers[i].collectButton.gameObject.SetActive(true);
                 questControllers[i].reward.gameObject.SetActive(false);
@@ -59,22 +59,22 @@ public class QuestsUiController : MonoBehaviour
                 questControllers[i].collectButton.GetComponent<UIButton>().OnClick.RemoveAllListeners();
                 // The bonus is applied inside the click handler, not here, so the displayed reward
                 // and the paid reward both include it.
-                BigInteger r = q.enemyReward * q.template.reward[q.difficulty];
+                BigInteger payout = quest.enemyReward * quest.template.reward[quest.difficulty];
                 Vector2 startPos = questControllers[i].transform.position;
                 questControllers[i].collectButton.GetComponent<UIButton>().OnClick.AddListener(() =>
                 {
                     if (simulator.bonusManager.HasActiveBonus(LevelBonusId.QuestReward))
                     {
-                        r = r * (Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.QuestReward).value + 100) / 100;
+                        payout = payout * (Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.QuestReward).value + 100) / 100;
                     }
-                    simulator.AddCoins(r);
-                    simulator.questManager.QuestCollected(q);
+                    simulator.AddCoins(payout);
+                    simulator.questManager.QuestCollected(quest);
                     // Rebuilds the list after collection, which also clears adsReady and rechecks
                     // ads.
                     Init(simulator);
 
                     AnalyticsEvent.Custom("questCollected", new Dictionary<string, object> {
-                        { "id",q.id.ToString()},
+                        { "id",quest.id.ToString()},
                     });
 
                     Singleton<GlobalManager>.Instance.gameplayUI.coinSpawner.Spawn(transform, startPos, Singleton<GlobalManager>.Instance.gameplayUI.coinsImage.transform);
@@ -107,11 +107,11 @@ public class QuestsUiController : MonoBehaviour
             adsReady = true;
             for (int i = 0; i < simulator.questManager.activeQuests.Count && i < questControllers.Count; i++)
             {
-                Quest q = simulator.questManager.activeQuests[i];
-                if (q.currentValue >= q.template.requirement[q.difficulty])
+                Quest quest = simulator.questManager.activeQuests[i];
+                if (quest.currentValue >= quest.template.requirement[quest.difficulty])
                 {
                     questControllers[i].doubleButton.SetActive(true);
-                    BigInteger r = q.enemyReward * q.template.reward[q.difficulty];
+                    BigInteger payout = quest.enemyReward * quest.template.reward[quest.difficulty];
                     questControllers[i].doubleButton.GetComponent<UIButton>().OnClick.RemoveAllListeners();
                     Vector2 startPos = questControllers[i].transform.position;
                     questControllers[i].doubleButton.GetComponent<UIButton>().OnClick.AddListener(() =>
@@ -122,16 +122,16 @@ public class QuestsUiController : MonoBehaviour
                         {
                             if (simulator.bonusManager.HasActiveBonus(LevelBonusId.QuestReward))
                             {
-                                r = r * (Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.QuestReward).value + 100) / 100;
+                                payout = payout * (Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.QuestReward).value + 100) / 100;
                             }
                             // The bonus is applied before doubling, so 200 with a 50% bonus pays 2
                             // * 300 = 600.
-                            simulator.AddCoins(2 * r);
-                            simulator.questManager.QuestCollected(q);
+                            simulator.AddCoins(2 * payout);
+                            simulator.questManager.QuestCollected(quest);
                             Init(simulator);
 
                             AnalyticsEvent.Custom("adWatched", new Dictionary<string, object> {
-                            { "id",q.id.ToString()},
+                            { "id",quest.id.ToString()},
                             });
 
                             Singleton<GlobalManager>.Instance.gameplayUI.coinSpawner.Spawn(transform, startPos, Singleton<GlobalManager>.Instance.gameplayUI.coinsImage.transform);
@@ -139,14 +139,14 @@ public class QuestsUiController : MonoBehaviour
                         {
                             if (simulator.bonusManager.HasActiveBonus(LevelBonusId.QuestReward))
                             {
-                                r = r * (Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.QuestReward).value + 100) / 100;
+                                payout = payout * (Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.QuestReward).value + 100) / 100;
                             }
-                            simulator.AddCoins(r);
-                            simulator.questManager.QuestCollected(q);
+                            simulator.AddCoins(payout);
+                            simulator.questManager.QuestCollected(quest);
                             Init(simulator);
 
                             AnalyticsEvent.Custom("questCollected", new Dictionary<string, object> {
-                            { "id",q.id.ToString()},
+                            { "id",quest.id.ToString()},
                             });
 
                             Singleton<GlobalManager>.Instance.gameplayUI.coinSpawner.Spawn(transform, startPos, Singleton<GlobalManager>.Instance.gameplayUI.coinsImage.transform);
