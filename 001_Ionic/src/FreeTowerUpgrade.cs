@@ -49,16 +49,16 @@ public class FreeTowerUpgrade : MonoBehaviour
     private void CheckAvailable()
     {
         bool prevAvailable = available;
-        string val = PlayerPrefs.GetString(upgradeName, string.Empty);
+        string savedTime = PlayerPrefs.GetString(upgradeName, string.Empty);
 
-        if (val != string.Empty)
+        if (savedTime != string.Empty)
         {
-            DateTime time = DateTime.Parse(val);
+            DateTime time = DateTime.Parse(savedTime);
             // Greater-or-equal here, unlike the other timers, so it unlocks at exactly
             // upgradeTimeout.
-            bool elapsedTime = (DateTime.Now - time).TotalSeconds >= upgradeTimeout;
+            bool timeoutElapsed = (DateTime.Now - time).TotalSeconds >= upgradeTimeout;
 
-            if (elapsedTime)
+            if (timeoutElapsed)
             {
                 available = true;
                 upgradeText.text = "Free Upgrade";
@@ -68,26 +68,26 @@ public class FreeTowerUpgrade : MonoBehaviour
             {
                 button.interactable = false;
                 available = false;
-                TimeSpan deltaTime = time.AddSeconds(upgradeTimeout) - DateTime.Now;
+                TimeSpan timeLeft = time.AddSeconds(upgradeTimeout) - DateTime.Now;
 
                 //2h15m, 12m31s... etc
-                if (deltaTime.Hours >= 1)
+                if (timeLeft.Hours >= 1)
                 {
-                    upgradeText.text = deltaTime.Hours.ToString() + "h" + deltaTime.Minutes.ToString() + "m";
+                    upgradeText.text = timeLeft.Hours.ToString() + "h" + timeLeft.Minutes.ToString() + "m";
                 }
-                else if (deltaTime.Minutes >= 1)
+                else if (timeLeft.Minutes >= 1)
                 {
-                    upgradeText.text = deltaTime.Minutes.ToString() + "m" + deltaTime.Seconds.ToString() + "s";
+                    upgradeText.text = timeLeft.Minutes.ToString() + "m" + timeLeft.Seconds.ToString() + "s";
                 }
                 else
                 {
                     // Seconds + 1 rounds up, so the last second reads "1s" instead of "0s".
-                    upgradeText.text = (deltaTime.Seconds + 1).ToString() + "s";
+                    upgradeText.text = (timeLeft.Seconds + 1).ToString() + "s";
                 }
 
                 // Width grows with the elapsed fraction, e.g. 15 s left of 60 gives 75% of the
                 // stored width.
-                rectMask.rectTransform.sizeDelta = new Vector2(sizeDelta.x * Mathf.Clamp01(1f - (float)deltaTime.TotalSeconds / upgradeTimeout), sizeDelta.y);
+                rectMask.rectTransform.sizeDelta = new Vector2(sizeDelta.x * Mathf.Clamp01(1f - (float)timeLeft.TotalSeconds / upgradeTimeout), sizeDelta.y);
             }
         }
         else
@@ -119,13 +119,13 @@ public class FreeTowerUpgrade : MonoBehaviour
             if(available)
                 return;
                 
-            string val = PlayerPrefs.GetString(upgradeName, string.Empty);
-            if (val != string.Empty)
+            string savedTime = PlayerPrefs.GetString(upgradeName, string.Empty);
+            if (savedTime != string.Empty)
             {
-                var time = DateTime.Parse(val);
-                TimeSpan deltaTime = time.AddSeconds(upgradeTimeout) - DateTime.Now;
+                var time = DateTime.Parse(savedTime);
+                TimeSpan timeLeft = time.AddSeconds(upgradeTimeout) - DateTime.Now;
 
-                PlayerPrefs.SetInt(upgradeName + "_notificationId", NotificationManager.SendWithAppIcon(deltaTime, notificationTitle, notificationMessage, new Color(0, 0.5f, 0), NotificationIcon.Bell));
+                PlayerPrefs.SetInt(upgradeName + "_notificationId", NotificationManager.SendWithAppIcon(timeLeft, notificationTitle, notificationMessage, new Color(0, 0.5f, 0), NotificationIcon.Bell));
             }
         }
     }

@@ -27,7 +27,7 @@ public class SpiderController : Enemy
         // Spiderlings spawn only on a rewarded death while the wave is still running.
         if (giveReward && !gameManager.waveCompleted)
         {
-            ObjectPool _pool = PoolManager.GetPool(spiderSpawn);
+            ObjectPool spiderlingPool = PoolManager.GetPool(spiderSpawn);
             // Spiderlings from a boss give zero reward; otherwise they give rewardPercentage of
             // the wave reward, at least 1. For example, 30 of 10 gives 3.
             BigInteger reward = 0;
@@ -39,10 +39,10 @@ public class SpiderController : Enemy
             }
             for (int i = 0; i < numSpiderlings; i++)
             {
-                GameObject g = _pool.GetObject();
+                GameObject spiderling = spiderlingPool.GetObject();
                 if (i != numSpiderlings - 1)
                 {
-                    g.GetComponent<Enemy>().Init(gameManager.map.waypoints, gameManager.waveInfo.enemyHP, reward, _pool);
+                    spiderling.GetComponent<Enemy>().Init(gameManager.map.waypoints, gameManager.waveInfo.enemyHP, reward, spiderlingPool);
                 }
                 else
                 {
@@ -52,25 +52,25 @@ public class SpiderController : Enemy
                     {
                         if (gameManager.currentLevel == PlayerData.Instance.WaveLevel)
                         {
-                            g.GetComponent<Enemy>().Init(gameManager.map.waypoints, gameManager.waveInfo.enemyHP, reward, _pool, false, true);
+                            spiderling.GetComponent<Enemy>().Init(gameManager.map.waypoints, gameManager.waveInfo.enemyHP, reward, spiderlingPool, false, true);
                         }
                         else
                         {
-                            g.GetComponent<Enemy>().Init(gameManager.map.waypoints, gameManager.waveInfo.enemyHP, reward, _pool);
+                            spiderling.GetComponent<Enemy>().Init(gameManager.map.waypoints, gameManager.waveInfo.enemyHP, reward, spiderlingPool);
                         }
                     }
                     else
                     {
-                        g.GetComponent<Enemy>().Init(gameManager.map.waypoints, gameManager.waveInfo.enemyHP, reward, _pool);
+                        spiderling.GetComponent<Enemy>().Init(gameManager.map.waypoints, gameManager.waveInfo.enemyHP, reward, spiderlingPool);
                     }
                 }
 
                 // Spiderlings continue from the parent's position toward the parent's current
                 // waypoint, facing the same way.
-                g.GetComponent<Enemy>().targetWaypoint = targetWaypoint;
-                g.GetComponent<Enemy>().skin.transform.localScale = skin.transform.localScale;
-                g.transform.parent = gameManager.map.enemiesContainer.transform;
-                g.transform.position = transform.position + new Vector3(Random.Range(-0.5f, 0.5f), Random.Range(-0.5f, 0.5f), 0);
+                spiderling.GetComponent<Enemy>().targetWaypoint = targetWaypoint;
+                spiderling.GetComponent<Enemy>().skin.transform.localScale = skin.transform.localScale;
+                spiderling.transform.parent = gameManager.map.enemiesContainer.transform;
+                spiderling.transform.position = transform.position + new Vector3(Random.Range(-0.5f, 0.5f), Random.Range(-0.5f, 0.5f), 0);
             }
             // Rebuilds the spawned-enemy list so the new spiderlings are included.
             gameManager.currentSpawnedEnemies = gameManager.map.enemiesContainer.GetComponentsInChildren<Enemy>().ToList();

@@ -26,19 +26,19 @@ public class TinyTrackerProjectile : Projectile {
         // Since currentSpeed grows as speed + acceleration * t, this equals speed * t + 0.5 *
         // acceleration * t². For example, speed 2, acceleration 4 and t 1 give 6 - 2 = 4.
         float travelledDistance = currentSpeed * movingTime - .5f * acceleration * movingTime * movingTime;
-        var dmgBonus = damage;
+        var totalDamage = damage;
         if (travelledDistance > minDist) {
             // The bonus is damage * damagePercentage * distance, kept to three decimals. For
             // example, 100 damage, 0.1 and distance 5 give 100 * 500 / 1000 = 50, for 150 in
             // total.
-            BigInteger dmg = damage * (long) (damagePercentage * travelledDistance * 1000);
-            dmg /= 1000;
-            dmgBonus = damage + dmg;
+            BigInteger bonus = damage * (long) (damagePercentage * travelledDistance * 1000);
+            bonus /= 1000;
+            totalDamage = damage + bonus;
         }
         if (travelledDistance <= minDist) {
-            dmgBonus = damage;
+            totalDamage = damage;
         }
-        target.TakeDamage (dmgBonus, false, DamageSource.Tower, sourceTowerPosition, damageType);
+        target.TakeDamage (totalDamage, false, DamageSource.Tower, sourceTowerPosition, damageType);
     }
 
     protected override void LateUpdate () {
@@ -48,12 +48,11 @@ public class TinyTrackerProjectile : Projectile {
             pool.ReturnObject (gameObject);
         }
         if (target && !target.currentHp.IsNegative && !target.currentHp.IsZero) {
-            Vector3 dir = Vector3.MoveTowards (transform.position, target.transform.position, currentSpeed * Time.deltaTime * gameManager.globalSpeedMultiplier);
+            Vector3 nextPosition = Vector3.MoveTowards (transform.position, target.transform.position, currentSpeed * Time.deltaTime * gameManager.globalSpeedMultiplier);
 
             Vector3 difference = target.transform.position - transform.position;
             float rotationZ = Mathf.Atan2 (difference.y, difference.x) * Mathf.Rad2Deg - 90;
-            Quaternion q = Quaternion.AngleAxis (rotationZ, Vector3.forward);
-            transform.rotation = q;
+            transform.rotation = Quaternion.AngleAxis (rotationZ, Vector3.forward);
 
             if (Vector3.Distance (transform.position, target.transform.position) < .5f) {
                 if (target != null) {
@@ -61,7 +60,7 @@ public class TinyTrackerProjectile : Projectile {
                 }
                 pool.ReturnObject (gameObject);
             } else
-                transform.position = dir;
+                transform.position = nextPosition;
         } else {
             target = null;
         }

@@ -49,8 +49,7 @@ public class TowerInfoController : MonoBehaviour {
         damage.text = tower.baseDamage.ToString();
 
         // Range is shown multiplied by 1000 and truncated, so 1.25 shows as 1250.
-        var r = (long) (tower.range * 1000);
-        range.text = r.ToString();
+        range.text = ((long) (tower.range * 1000)).ToString();
 
         fireRate.text = tower.fireRate.ToString();
         cost.text = tower.baseCost.ToString();
