@@ -10,42 +10,42 @@ public class TowerUpgradeController : MonoBehaviour
 	public void SetTowerData(TowerData t)
 	{
 		tower = t;
-		BigInteger r;
+		BigInteger currentDamage;
 		if (Singleton<UpgradesManager>.Instance.towerDamageLevel > -1)
 		{
 			// Each upgrade level above -1 adds damagePercentageIncrease percent, e.g. 5% at level
 			// 2 gives 115, so damage 200 shows as 230.
-			long num = 100L + Singleton<UpgradesManager>.Instance.upgradesData.damagePercentageIncrease * Mathf.Max(0, Singleton<UpgradesManager>.Instance.towerDamageLevel + 1);
-			r = t.damage * num / 100;
+			long damagePercent = 100L + Singleton<UpgradesManager>.Instance.upgradesData.damagePercentageIncrease * Mathf.Max(0, Singleton<UpgradesManager>.Instance.towerDamageLevel + 1);
+			currentDamage = t.damage * damagePercent / 100;
 		}
 		else
 		{
-			r = t.damage;
+			currentDamage = t.damage;
 		}
 		if (Singleton<GlobalManager>.Instance.activeSimulator.bonusManager.HasActiveBonus(LevelBonusId.GroundTurret) && t.properties.canTargetByMovement == EnemyMovementClass.Ground)
 		{
 			// Multiply before dividing so integer BigInteger math keeps precision, e.g. bonus 20
 			// on 230 gives 230*120/100 = 276.
-			r *= (BigInteger)Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.GroundTurret).value + 100;
-			r /= 100;
+			currentDamage *= (BigInteger)Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.GroundTurret).value + 100;
+			currentDamage /= 100;
 		}
 		if (Singleton<GlobalManager>.Instance.activeSimulator.bonusManager.HasActiveBonus(LevelBonusId.AerialTowers) && t.properties.canTargetByMovement == EnemyMovementClass.Air)
 		{
-			r *= (BigInteger)Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.AerialTowers).value + 100;
-			r /= 100;
+			currentDamage *= (BigInteger)Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.AerialTowers).value + 100;
+			currentDamage /= 100;
 		}
 		if (Singleton<BoosterManager>.Instance.IsBoosterActive(BoosterId.MoreTowerDamage))
 		{
 			// The booster adds its percent on top of the already bonused damage, so the
 			// multipliers compound.
-			r += r * Singleton<GlobalManager>.Instance.settings.boosterData.GetValueForId(BoosterId.MoreTowerDamage) / 100;
+			currentDamage += currentDamage * Singleton<GlobalManager>.Instance.settings.boosterData.GetValueForId(BoosterId.MoreTowerDamage) / 100;
 		}
 		towerNameText.text = t.properties.towerName;
 		levelText.text = "Level " + t.level.ToString();
-		currentDamageText.SetNumber(r);
+		currentDamageText.SetNumber(currentDamage);
 		// Range is a small float, scaled by 1000 and truncated for display, e.g. 0.35 shows as
 		// 350.
-		currentRangeText.text = ((int)(t.range * 1000f)).ToString();
+		currentRangeText.text = ((int)(t.range * rangeBeautificationMultiplier)).ToString();
 		// An unset key reads as 0, which maps to x1.
 		multiBuy = (MultiBuy)PlayerPrefs.GetInt("multiBuy");
 		multiBuyText.text = multiBuy.ToString();
@@ -84,25 +84,25 @@ public class TowerUpgradeController : MonoBehaviour
 		upgradeCostText.SetNumber(priceToUpgrade);
 		// Shows only the damage gained from the next purchase, scaled by the same percent upgrades
 		// as the current damage.
-		BigInteger bigInteger = ProgressionHelper.GetNextDamage(tower.damage, tower.properties.damageUpgradeMultiplier, tower.properties.baseDamage, upgradeMultiplier) - tower.damage;
+		BigInteger damageGain = ProgressionHelper.GetNextDamage(tower.damage, tower.properties.damageUpgradeMultiplier, tower.properties.baseDamage, upgradeMultiplier) - tower.damage;
 		if (Singleton<UpgradesManager>.Instance.towerDamageLevel > -1)
 		{
-			long num2 = 100L + Singleton<UpgradesManager>.Instance.upgradesData.damagePercentageIncrease * Mathf.Max(0, Singleton<UpgradesManager>.Instance.towerDamageLevel + 1);
-			bigInteger = bigInteger * num2 / 100;
+			long damagePercent = 100L + Singleton<UpgradesManager>.Instance.upgradesData.damagePercentageIncrease * Mathf.Max(0, Singleton<UpgradesManager>.Instance.towerDamageLevel + 1);
+			damageGain = damageGain * damagePercent / 100;
 		}
 		// Here the bonuses depend on the chosen target class, while the current damage checks what
 		// the tower can target.
 		if (Singleton<GlobalManager>.Instance.activeSimulator.bonusManager.HasActiveBonus(LevelBonusId.GroundTurret) && t.selectedTargeting.HasFlag(EnemyMovementClass.Ground))
 		{
-			bigInteger *= (BigInteger)Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.GroundTurret).value + 100;
-			bigInteger /= 100;
+			damageGain *= (BigInteger)Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.GroundTurret).value + 100;
+			damageGain /= 100;
 		}
 		if (Singleton<GlobalManager>.Instance.activeSimulator.bonusManager.HasActiveBonus(LevelBonusId.AerialTowers) && t.selectedTargeting.HasFlag(EnemyMovementClass.Air))
 		{
-			bigInteger *= (BigInteger)Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.AerialTowers).value + 100;
-			bigInteger /= 100;
+			damageGain *= (BigInteger)Singleton<GlobalManager>.Instance.settings.bonuses.GetTemplateById(LevelBonusId.AerialTowers).value + 100;
+			damageGain /= 100;
 		}
-		diffDamageText.text = "+" + bigInteger.GetText();
+		diffDamageText.text = "+" + damageGain.GetText();
 		// Exact float comparison: the range gain is hidden only when range equals the maximum
 		// exactly.
 		if (tower.range == Singleton<GlobalManager>.Instance.settings.maxTowerRange)
@@ -112,7 +112,7 @@ public class TowerUpgradeController : MonoBehaviour
 		else
 		{
 			// Gain for the whole purchase, e.g. rangeUpgrade 0.02 at x10 shows +200.
-			diffRangeText.text = "+" + (int)(1000L * upgradeMultiplier * t.properties.rangeUpgrade);
+			diffRangeText.text = "+" + (int)(rangeBeautificationMultiplier * upgradeMultiplier * t.properties.rangeUpgrade);
 		}
 		CheckCoins();
 	}
@@ -181,8 +181,8 @@ public class TowerUpgradeController : MonoBehaviour
 		if (priceToUpgrade <= Singleton<GlobalManager>.Instance.activeSimulator.GetCoins())
 		{
 			// Must match the counts used to price the purchase in SetTowerData.
-			int num = ((int)multiBuy == 0) ? 1 : ((multiBuy == MultiBuy.x10) ? 10 : 50);
-			Singleton<GlobalManager>.Instance.activeSimulator.UpgradeTower(tower, num);
+			int upgradeMultiplier = (multiBuy == MultiBuy.x1) ? 1 : ((multiBuy == MultiBuy.x10) ? 10 : 50);
+			Singleton<GlobalManager>.Instance.activeSimulator.UpgradeTower(tower, upgradeMultiplier);
 			// priceToUpgrade still holds the paid price here; SetTowerData at the end overwrites
 			// it, so totalValue must be updated before that call.
 			Singleton<GlobalManager>.Instance.activeSimulator.AddCoins(-priceToUpgrade);
@@ -200,14 +200,14 @@ public class TowerUpgradeController : MonoBehaviour
 		{
 			if (tower.properties.allowedTargetingMode.Count > 1)
 			{
-				int num = 0;
-				// If the current mode is not in the allowed list, num ends at Count and the next
+				int modeIndex = 0;
+				// If the current mode is not in the allowed list, modeIndex ends at Count and the next
 				// pick is index 1.
-				while (num < tower.properties.allowedTargetingMode.Count && tower.targetingMode != tower.properties.allowedTargetingMode[num])
+				while (modeIndex < tower.properties.allowedTargetingMode.Count && tower.targetingMode != tower.properties.allowedTargetingMode[modeIndex])
 				{
-					num++;
+					modeIndex++;
 				}
-				tower.targetingMode = tower.properties.allowedTargetingMode[(num + 1) % tower.properties.allowedTargetingMode.Count];
+				tower.targetingMode = tower.properties.allowedTargetingMode[(modeIndex + 1) % tower.properties.allowedTargetingMode.Count];
 			}
 			else
 			{
