@@ -16,20 +16,20 @@ public class CoinSpawner : MonoBehaviour
         for (int i = 0; i < numSpawns; i++)
         {
             ObjectPool pool = PoolManager.GetPool(prefab);
-            GameObject obj = pool.GetObject();
+            GameObject coin = pool.GetObject();
 
-            obj.transform.SetParent(parent);
+            coin.transform.SetParent(parent);
             // Scatters each coin up to 25 units around the start point.
-            obj.transform.position = startPos + new Vector2(UnityEngine.Random.Range(-25f, 25f), UnityEngine.Random.Range(-25f, 25f));
-            obj.transform.localScale = Vector3.zero;
-            obj.transform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InSine).OnComplete(() =>
+            coin.transform.position = startPos + new Vector2(UnityEngine.Random.Range(-25f, 25f), UnityEngine.Random.Range(-25f, 25f));
+            coin.transform.localScale = Vector3.zero;
+            coin.transform.DOScale(Vector3.one, 0.1f).SetEase(Ease.InSine).OnComplete(() =>
             {
                 Singleton<SoundManager>.Instance.PlayCoinCollect();
-                obj.transform.DOMove(target.position, 0.2f).OnComplete(() =>
+                coin.transform.DOMove(target.position, 0.2f).OnComplete(() =>
                 {
                     // Each coin goes back to the pool as soon as it arrives. The pulse then grows
                     // the target to 1.2 and returns it to 1.
-                    pool.ReturnObject(obj);
+                    pool.ReturnObject(coin);
                     target.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.1f).OnComplete(() =>
                     {
                         target.DOScale(new Vector3(1f, 1f, 1f), 0.1f);

@@ -12,7 +12,7 @@ public class HudController : MonoBehaviour
     private Vector2 targetSize;
     public Button towersButton;
 
-    private bool moveToZero = false;
+    private bool markerMoving = false;
 
     // Use this for initialization
     void Start()
@@ -29,7 +29,7 @@ public class HudController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (moveToZero)
+        if (markerMoving)
         {
             selectedBackground.transform.position = Vector3.Lerp(selectedBackground.transform.position, targetPos,
                 markerMoveSpeed * Time.deltaTime);
@@ -43,7 +43,7 @@ public class HudController : MonoBehaviour
     {
         targetPos = b.gameObject.transform.position;
         targetSize = b.GetComponent<RectTransform>().sizeDelta;
-        moveToZero = true;
+        markerMoving = true;
     }
 
     public void DisableButtons()

@@ -34,16 +34,16 @@ public class InputManager : MonoBehaviour
             if (enemiesCache[i].untappable)
                 continue;
 
-            var width = enemiesCache[i].enemyVisuals.GetComponent<BoxCollider2D>().bounds;
+            var hitbox = enemiesCache[i].enemyVisuals.GetComponent<BoxCollider2D>().bounds;
 
             //scale hitbox to account for zooming out of camera
 
             float hitboxScl = Mathf.Max(0,
-                width.size.x * (Singleton<GlobalManager>.Instance.activeSimulator.levelData.cameraSize / 17.5f - 1));
+                hitbox.size.x * (Singleton<GlobalManager>.Instance.activeSimulator.levelData.cameraSize / 17.5f - 1));
 
-            width.Expand(hitboxScl);
+            hitbox.Expand(hitboxScl);
 
-            if (width.Contains(touchPos))
+            if (hitbox.Contains(touchPos))
             {
                 enemyHits.Add(enemiesCache[i]);
                 noTowerTimer = .5f;
@@ -166,9 +166,9 @@ public class InputManager : MonoBehaviour
         if (enemyHits.Count > 0 && !IsPointerOverUIObject()
         ) //didn't tap ui, and did tap enemy, otherwise if we check slots we might tap enemy through ui
         {
-            int numInstakills = Singleton<UpgradesManager>.Instance.GetNumPierces();
+            int numPierces = Singleton<UpgradesManager>.Instance.GetNumPierces();
 
-            for (int k = 0; k < numInstakills; k++)
+            for (int k = 0; k < numPierces; k++)
             {
                 if (k < enemyHits.Count)
                 {
