@@ -41,7 +41,7 @@ public class BossWaveCompleteController : MonoBehaviour
         {
             // bonusReward is a percentage: a 50 bonus gives 150, so a boss reward of 200 pays 200
             // * 150 / 100 = 300.
-            reward = (BigInteger)(Singleton<GlobalManager>.Instance.settings.bossRubyReward * bonusReward / 100);
+            reward = Singleton<GlobalManager>.Instance.settings.bossRubyReward * bonusReward / 100;
             crowns.text = (Singleton<BoosterManager>.Instance.IsBoosterActive(BoosterId.MoreCrowns)) ? (Singleton<GlobalManager>.Instance.settings.boosterData.GetValueForId(BoosterId.MoreCrowns) + 1).ToString() : "1";
         }
         if (Singleton<BoosterManager>.Instance.IsBoosterActive(BoosterId.MoreReward))
