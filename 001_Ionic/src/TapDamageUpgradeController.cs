@@ -56,13 +56,13 @@ public class TapDamageUpgradeController : MonoBehaviour
 		}
 
 		// The old state is kept so Show runs only on the frame the button becomes ready.
-		var isAvailable = available;
+		var wasAvailable = available;
 
-		var nVideoLeftTime = PlayerPrefs.GetString(upgradeName, string.Empty);
-		if (nVideoLeftTime != string.Empty)
+		var lastVideoText = PlayerPrefs.GetString(upgradeName, string.Empty);
+		if (lastVideoText != string.Empty)
 		{			
-			DateTime nLastVideo = DateTime.Parse(nVideoLeftTime);
-			TimeSpan span = DateTime.Now - nLastVideo;
+			DateTime lastVideoTime = DateTime.Parse(lastVideoText);
+			TimeSpan span = DateTime.Now - lastVideoTime;
 
 			if(span.TotalSeconds > upgradeTimeout)
 			{				
@@ -71,7 +71,7 @@ public class TapDamageUpgradeController : MonoBehaviour
 			else
 			{
 				available = false;
-				TimeSpan timeLeft = nLastVideo.AddSeconds(upgradeTimeout) - DateTime.Now;
+				TimeSpan timeLeft = lastVideoTime.AddSeconds(upgradeTimeout) - DateTime.Now;
 				// An hour or more shows as hours and minutes, otherwise as minutes and seconds,
 				// for example 1h5m or 4m30s.
 				if(timeLeft.Hours >= 1)
@@ -94,7 +94,7 @@ public class TapDamageUpgradeController : MonoBehaviour
 			timerText.text = string.Empty;
 		}
 
-		if(!isAvailable && available)
+		if(!wasAvailable && available)
 		{
 			Show();
 		}
@@ -139,13 +139,13 @@ public class TapDamageUpgradeController : MonoBehaviour
 			if (this.available)
 				return;
 			
-			var nVideoLeftTime = PlayerPrefs.GetString(upgradeName, string.Empty);
-			if (nVideoLeftTime != string.Empty)
+			var lastVideoText = PlayerPrefs.GetString(upgradeName, string.Empty);
+			if (lastVideoText != string.Empty)
 			{
-				DateTime nLastVideo = DateTime.Parse(nVideoLeftTime);
-				TimeSpan timeLeft = nLastVideo.AddSeconds(this.upgradeTimeout) - DateTime.Now;
+				DateTime lastVideoTime = DateTime.Parse(lastVideoText);
+				TimeSpan timeLeft = lastVideoTime.AddSeconds(this.upgradeTimeout) - DateTime.Now;
 
-				var nNotificationParams = new NotificationParams()
+				var notificationParams = new NotificationParams()
 				{
 					Id = UnityEngine.Random.Range(0, Int32.MaxValue),
 					Delay = timeLeft,
@@ -160,7 +160,7 @@ public class TapDamageUpgradeController : MonoBehaviour
 					LargeIcon = "app_icon"
 				};
 
-				NotificationManager.SendCustom(nNotificationParams);
+				NotificationManager.SendCustom(notificationParams);
 			}
 		}
 	}

@@ -82,12 +82,12 @@ public class WatchAdForCoinsController : MonoBehaviour
         }
 
         bool originalAvailable = available;
-        string t = PlayerPrefs.GetString(upgradeName, string.Empty);
+        string lastTimeText = PlayerPrefs.GetString(upgradeName, string.Empty);
 
-        if (t != string.Empty)
+        if (lastTimeText != string.Empty)
         {
             // Reads back the text that Consume wrote with DateTime.Now.ToString().
-            DateTime lastTime = DateTime.Parse(t);
+            DateTime lastTime = DateTime.Parse(lastTimeText);
 
             if ((DateTime.Now - lastTime).TotalSeconds > upgradeTimeout)
             {
@@ -172,10 +172,10 @@ public class WatchAdForCoinsController : MonoBehaviour
             if (available)
                 return;
 
-            string t = PlayerPrefs.GetString(upgradeName, string.Empty);
-            if (t != string.Empty)
+            string lastTimeText = PlayerPrefs.GetString(upgradeName, string.Empty);
+            if (lastTimeText != string.Empty)
             {
-                DateTime lastTime = DateTime.Parse(t);
+                DateTime lastTime = DateTime.Parse(lastTimeText);
 
                 var timespan = lastTime.AddSeconds(upgradeTimeout) - DateTime.Now;
 
