@@ -174,15 +174,15 @@ public class Tower : MonoBehaviour {
     /// three decimals, and upgradeBonus loses its fraction.
     /// </summary>
     public BigInteger GetUpgradeCostForLevel (long lvl) {
-        BigInteger tmp = (BigInteger) baseCost;
+        BigInteger cost = (BigInteger) baseCost;
         while (lvl-- > 0) {
             // 100 * 1.5 = 150
-            tmp = tmp * (long) ((1 + upgradeMultiplier) * 1000);
-            tmp = tmp / 1000;
+            cost = cost * (long) ((1 + upgradeMultiplier) * 1000);
+            cost = cost / 1000;
 
-            tmp += (BigInteger) upgradeBonus;
+            cost += (BigInteger) upgradeBonus;
         }
-        return tmp;
+        return cost;
     }
 
     /// <summary>
@@ -197,19 +197,19 @@ public class Tower : MonoBehaviour {
     /// 160 + 250 = 510.
     /// </summary>
     BigInteger GetTotalValue () {
-        BigInteger val = (BigInteger) baseCost;
+        BigInteger total = (BigInteger) baseCost;
 
         // initial value to calc from
-        BigInteger tmp = (BigInteger) baseCost;
+        BigInteger levelCost = (BigInteger) baseCost;
         long lvl = towerLevel;
         while (lvl-- > 0) {
             // 100 * 1.5 = 150
-            tmp = tmp * (long) ((1 + upgradeMultiplier) * 1000);
-            tmp = tmp / 1000; // 15000 / 1000 = 15
-            tmp += (BigInteger) upgradeBonus;
-            val += tmp;
+            levelCost = levelCost * (long) ((1 + upgradeMultiplier) * 1000);
+            levelCost = levelCost / 1000; // 15000 / 1000 = 15
+            levelCost += (BigInteger) upgradeBonus;
+            total += levelCost;
         }
-        return val;
+        return total;
     }
 
     /// <summary>
@@ -348,16 +348,16 @@ public class Tower : MonoBehaviour {
 
         // If any two towers now share a parent, every tower is put back in the cell recorded at
         // touch down.
-        bool tmp = false;
-        for (int i = 0; i < gameManager.currentTowers.Count && !tmp; i++) {
+        bool sharedParent = false;
+        for (int i = 0; i < gameManager.currentTowers.Count && !sharedParent; i++) {
             for (int j = i + 1; j < gameManager.currentTowers.Count; j++) {
                 if (gameManager.currentTowers[i].transform.parent == gameManager.currentTowers[j].transform.parent) {
-                    tmp = true;
+                    sharedParent = true;
                     break;
                 }
             }
         }
-        if (tmp) {
+        if (sharedParent) {
             foreach (var kvp in towerParents) {
                 kvp.Key.transform.SetParent (kvp.Value, true);
                 kvp.Key.resetPosition = true;
@@ -412,17 +412,17 @@ public class Tower : MonoBehaviour {
     }
 
     public BigInteger GetDamageForLevel (long lvl) {
-        BigInteger tmp = (BigInteger) baseDamage;
+        BigInteger damage = (BigInteger) baseDamage;
         // Compounds once per level, as Upgrade does, so level 0 returns baseDamage. With 50 and
         // multiplier 0.8, level 1 gives 50 * 1800 / 1000 = 90.
         while (lvl-- > 0) {
             // 50 * 1.8 = 90.000 / 1000 = 90
-            tmp = tmp * (long) ((1 + damageMultiplier) * 1000);
-            tmp = tmp / 1000;
-            tmp += (BigInteger) damageBonus;
+            damage = damage * (long) ((1 + damageMultiplier) * 1000);
+            damage = damage / 1000;
+            damage += (BigInteger) damageBonus;
         }
 
-        return tmp;
+        return damage;
     }
 
     void UpgradeDamage () {
@@ -571,12 +571,12 @@ public class Tower : MonoBehaviour {
 
     public void MakeCircle (int numOfPoints, float radius) {
         // Holds degrees, which Quaternion.Euler expects. With 30 points the step is 12°.
-        float degreeInRad = 360.0f / (float) numOfPoints;
+        float degreeStep = 360.0f / (float) numOfPoints;
 
         List<Vector3> vertices = new List<Vector3> ();
         List<int> indices = new List<int> ();
 
-        Quaternion rotation = Quaternion.Euler (0, 0, degreeInRad);
+        Quaternion rotation = Quaternion.Euler (0, 0, degreeStep);
 
         vertices.Add (new Vector3 (0, 0, .5f));
         vertices.Add (new Vector3 (0, radius, .5f));
