@@ -63,7 +63,7 @@ public class GameplaySettings : ScriptableObject
         
         for (long i = 1; i < level; i++)
         {
-            var j = (hpValue * (BigInteger)(long)(enemyMultiplier * 100000000));
+            var j = (hpValue * (long)(enemyMultiplier * 100000000));
             var remainder = j % 100000000;
 
             j /= 100000000;

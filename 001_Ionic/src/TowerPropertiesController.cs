@@ -38,7 +38,7 @@ public class TowerPropertiesController : MonoBehaviour
         towerImage.sprite = avatarCollection.GetSpriteForId(tc.id);
         towerName.text = tc.properties.towerName;
         towerDescription.text = tc.properties.towerDescription;
-        damage.SetNumber((System.Numerics.BigInteger)tc.properties.baseDamage);
+        damage.SetNumber(tc.properties.baseDamage);
         range.text = ((int)(tc.properties.range * rangeBeautificationMultiplier)).ToString();
         // The price comes from the active simulator's pricing data, not from the tower's
         // properties.

@@ -9,7 +9,7 @@ public class UpgradeUIControllerTowerDamage : UpgradeUIController
     {
         descriptionText.text = description;
         currentPrice = Singleton<UpgradesManager>.Instance.upgradesData.damagePercentageIncreaseBasePrice * (level + 1) + Singleton<UpgradesManager>.Instance.upgradesData.damagePercentageBaseCost;
-        cost.SetNumber((System.Numerics.BigInteger)currentPrice);
+        cost.SetNumber(currentPrice);
         
         // Level -1 gives 0%; each level adds one damagePercentageIncrease step.
         current.text = (Mathf.Max(level + 1, 0) * Singleton<UpgradesManager>.Instance.upgradesData.damagePercentageIncrease).ToString() + "%";
