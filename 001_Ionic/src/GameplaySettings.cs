@@ -63,13 +63,13 @@ public class GameplaySettings : ScriptableObject
         
         for (long i = 1; i < level; i++)
         {
-            var j = (hpValue * (long)(enemyMultiplier * 100000000));
-            var remainder = j % 100000000;
+            var multipliedHp = (hpValue * (long)(enemyMultiplier * 100000000));
+            var remainder = multipliedHp % 100000000;
 
-            j /= 100000000;
-            j += remainder >= 50000000 ? 1 : 0;
+            multipliedHp /= 100000000;
+            multipliedHp += remainder >= 50000000 ? 1 : 0;
 
-            hpValue = j;
+            hpValue = multipliedHp;
             hpValue += enemyBonus * (i + 1);
         }
         
@@ -79,11 +79,11 @@ public class GameplaySettings : ScriptableObject
     public BigInteger GetEnemyReward(long level)
     {
         BigInteger rewardValue = baseEnemyReward ;
-        var multon = (long)((1.0f + rewardMultiplier) * 1000);
+        var scaledMultiplier = (long)((1.0f + rewardMultiplier) * 1000);
         while (--level > 0)
         {
             
-            rewardValue *= multon;
+            rewardValue *= scaledMultiplier;
             rewardValue /= 1000;
 
             rewardValue += enemyRewardBonus;

@@ -86,10 +86,10 @@ public class TowerData
         {
             // Each level adds a fixed share of the base damage. Level 1 with 10% per level gives
             // 100 + 10 * 2 = 120, so damage 50 becomes 60.
-            long p = 100 + (Singleton<UpgradesManager>.Instance.upgradesData.damagePercentageIncrease *
+            long damagePercentage = 100 + (Singleton<UpgradesManager>.Instance.upgradesData.damagePercentageIncrease *
                           (Mathf.Max(0, Singleton<UpgradesManager>.Instance.towerDamageLevel + 1)));
 
-            damageInfo.damage = damage * p;
+            damageInfo.damage = damage * damagePercentage;
             // BigInteger division truncates, so the divide comes after the multiply to keep
             // precision.
             damageInfo.damage /= 100;
@@ -107,9 +107,7 @@ public class TowerData
 
         damageInfo.projectilesProperties = projectileProperties;
         projectile.damage = damageInfo;
-        var retVal = new List<ProjectileData> { projectile };
-
-        return retVal;
+        return new List<ProjectileData> { projectile };
     }
 
     /// <summary>
