@@ -180,32 +180,32 @@ public class ShopController : MonoBehaviour
     {
         cPacks = new List<CoinsPack>();
         rPacks = new List<RubiesPack>();
-        JSONObject j = new JSONObject(json);
+        JSONObject shopJson = new JSONObject(json);
         // A null or missing section yields an empty list rather than an error.
-        if (j != null)
+        if (shopJson != null)
         {
-            var jsonRubies = j.GetField("rubies");
+            var jsonRubies = shopJson.GetField("rubies");
             if (jsonRubies != null && jsonRubies.list != null) foreach (var entry in jsonRubies.list)
                 {
-                    var rubiesPacks = new RubiesPack();
-                    entry.GetField(out rubiesPacks.quantity, "quantity", 0);
-                    entry.GetField(out rubiesPacks.purchaseId, "purchase-id", "");
-                    entry.GetField(out rubiesPacks.description, "description", "");
-                    entry.GetField(out rubiesPacks.spriteId, "spriteId", 0);
-                    entry.GetField(out rubiesPacks.one_time_quantity, "one-time-quantity", -1);
-                    entry.GetField(out rubiesPacks.one_time_purchaseId, "one-time-purchase-id", "");
-                    entry.GetField(out rubiesPacks.one_time_purchase_description, "one-time-description", "");
-                    rPacks.Add(rubiesPacks);
+                    var rubiesPack = new RubiesPack();
+                    entry.GetField(out rubiesPack.quantity, "quantity", 0);
+                    entry.GetField(out rubiesPack.purchaseId, "purchase-id", "");
+                    entry.GetField(out rubiesPack.description, "description", "");
+                    entry.GetField(out rubiesPack.spriteId, "spriteId", 0);
+                    entry.GetField(out rubiesPack.one_time_quantity, "one-time-quantity", -1);
+                    entry.GetField(out rubiesPack.one_time_purchaseId, "one-time-purchase-id", "");
+                    entry.GetField(out rubiesPack.one_time_purchase_description, "one-time-description", "");
+                    rPacks.Add(rubiesPack);
                 }
-            var jsonCoins = j.GetField("coins");
+            var jsonCoins = shopJson.GetField("coins");
             if (jsonCoins != null && jsonCoins.list != null) foreach (var entry in jsonCoins.list)
                 {
-                    var coinsPacks = new CoinsPack();
-                    entry.GetField(out coinsPacks.quantity, "quantity", 0);
-                    entry.GetField(out coinsPacks.description, "description", "");
-                    entry.GetField(out coinsPacks.coinsImageId, "coinsImageId", 0);
-                    entry.GetField(out coinsPacks.price, "price", 0);
-                    cPacks.Add(coinsPacks);
+                    var coinsPack = new CoinsPack();
+                    entry.GetField(out coinsPack.quantity, "quantity", 0);
+                    entry.GetField(out coinsPack.description, "description", "");
+                    entry.GetField(out coinsPack.coinsImageId, "coinsImageId", 0);
+                    entry.GetField(out coinsPack.price, "price", 0);
+                    cPacks.Add(coinsPack);
                 }
         }
     }

@@ -146,9 +146,9 @@ public class UnlockBonusController : MonoBehaviour
     {
         // Red price text when the balance is below the price; it runs again on every rubies
         // change.
-        bool condition = price > Singleton<GlobalManager>.Instance.GetRubies();
+        bool tooExpensive = price > Singleton<GlobalManager>.Instance.GetRubies();
 
-        buyText.color = condition? Color.red : Color.white;
+        buyText.color = tooExpensive? Color.red : Color.white;
     }
 
     public void Unlock()
