@@ -185,13 +185,13 @@ public class Enemy : MonoBehaviour
         explosion.transform.parent = transform.parent;
         explosion.transform.localPosition = transform.localPosition;
         explosion.SetActive(true);
-        var st = explosion.GetComponent<ExplosionController>();
+        var explosionController = explosion.GetComponent<ExplosionController>();
 
-        st.Reset();
+        explosionController.Reset();
         // Clears listeners from earlier uses of the pooled explosion so it is not returned more
         // than once.
-        st.OnExploded.RemoveAllListeners();
-        st.OnExploded.AddListener(() =>
+        explosionController.OnExploded.RemoveAllListeners();
+        explosionController.OnExploded.AddListener(() =>
         {
             PoolManager.GetPool(explosionPrefab).ReturnObject(explosion);
         });

@@ -42,8 +42,8 @@ public static class Utils
             // The first unit that fits wins: 2,000,000,000 matches B before M.
             if (number >= pair.Key)
             {
-                BigInteger mod = number / pair.Key;
-                BigInteger remainder = number - mod * pair.Key;
+                BigInteger quotient = number / pair.Key;
+                BigInteger remainder = number - quotient * pair.Key;
                 string val = remainder.ToString();
 
                 if (val.Length > 0)
@@ -65,7 +65,7 @@ public static class Utils
                 }
                    
               
-                return mod.ToString() +  val + pair.Value;
+                return quotient.ToString() +  val + pair.Value;
             }
         }
 

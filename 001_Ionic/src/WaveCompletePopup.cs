@@ -33,10 +33,10 @@ public class WaveCompletePopup : MonoBehaviour
     /// timeToHide is in seconds. With 0, Update never counts down and the expired event is never
     /// sent.
     /// </summary>
-    public void Init(string titleText, BigInteger rewardText, RewardType rewardType, int timeToHide)
+    public void Init(string titleText, BigInteger rewardAmount, RewardType rewardType, int timeToHide)
     {
         title.text = titleText;
-        reward.text = Utils.GetFormattedCost(rewardText);
+        reward.text = Utils.GetFormattedCost(rewardAmount);
         rewardIcon.sprite = rewardType == RewardType.Gem ? gemSprite : coinSprite;
         timerText.text = timerTextFirstPart + timeToHide.ToString() +"...";
         timer = timeToHide;
