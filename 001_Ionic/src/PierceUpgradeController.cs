@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-// Missing from the sources: the skill behind the pierce row (UpgradeUIControllerPierce), the same as the other tap skills.
+// The skill behind the pierce row (UpgradeUIControllerPierce), the same as the other tap skills.
 public class PierceUpgradeController : ISkillUpgrade
 {
     public UpgradeUIController controller;
