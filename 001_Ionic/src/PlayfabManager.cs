@@ -233,7 +233,7 @@ public class PlayfabManager : Singleton<PlayfabManager>
         request.Statistics.Add(stat);
 
         PlayFabClientAPI.UpdatePlayerStatistics(request,
-            rrresult => { Debug.Log("succes"); },
+            result => { Debug.Log("succes"); },
             error => { Debug.LogError(error.GenerateErrorReport()); });
     }
 
@@ -283,7 +283,7 @@ public class PlayfabManager : Singleton<PlayfabManager>
         request.Statistics.Add(stat);
 
         PlayFabClientAPI.UpdatePlayerStatistics(request,
-            rrresult => { },
+            result => { },
             error => { Debug.LogError(error.GenerateErrorReport()); });
     }
 
@@ -388,11 +388,11 @@ public class PlayfabManager : Singleton<PlayfabManager>
             DebugError);
     }
 
-    public void GetPlayerProgress(Action r)
+    public void GetPlayerProgress(Action callback)
     {
         if (!PlayFabClientAPI.IsClientLoggedIn())
         {
-            Login(result => GetPlayerProgress(r), null);
+            Login(result => GetPlayerProgress(callback), null);
             return;
         }
 
@@ -414,13 +414,13 @@ public class PlayfabManager : Singleton<PlayfabManager>
             result =>
             {
                 GetUserDataSuccess(result);
-                r();
+                callback();
             },
             error =>
             {
                 // The game goes on with the local save.
                 DebugError(error);
-                r();
+                callback();
             });
     }
 
