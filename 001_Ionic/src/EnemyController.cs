@@ -92,12 +92,12 @@ public class EnemyController : MonoBehaviour {
 			var item = renderers [i];
 			if(item.transform.parent.GetComponent<HealthBarController>() != null)
 				continue;
-			Color suppColor = Color.white;
+			Color targetColor = Color.white;
 			if(isFrosty)
 			{
-				suppColor.r = 0.5f;
+				targetColor.r = 0.5f;
 			}
-			DOTween.To (() => item.color, x => item.color = x, suppColor, damageAnimationTime);
+			DOTween.To (() => item.color, x => item.color = x, targetColor, damageAnimationTime);
 		}
 	}
 
@@ -148,9 +148,9 @@ public class EnemyController : MonoBehaviour {
 			var item = renderers [i];
 			if(item.transform.parent.GetComponent<HealthBarController>() != null)
 				continue;
-			Color suppColor = item.color;
-			suppColor.r = 0.5f;
-			DOTween.To (() => item.color, x => item.color = x, suppColor, 0.1f);
+			Color targetColor = item.color;
+			targetColor.r = 0.5f;
+			DOTween.To (() => item.color, x => item.color = x, targetColor, 0.1f);
 		}
 		CancelInvoke ("ReversFrost");
 		Invoke ("ReversFrost", duration);

@@ -41,8 +41,7 @@ public class TowerController : MonoBehaviour
             // 1 plays at speed 2.
             if (fireAnimation.length > fireRate)
             {
-                float animationSpeed = fireAnimation.length / fireRate * GlobalManager.Instance.activeSimulator.GameplaySpeed;
-                animator.speed = animationSpeed;
+                animator.speed = fireAnimation.length / fireRate * GlobalManager.Instance.activeSimulator.GameplaySpeed;
             }   
         }
     }
@@ -79,10 +78,10 @@ public class TowerController : MonoBehaviour
     /// </summary>
     public void MakeCircle(int numOfPoints, float radius)
     {
-        float circle = 360f / numOfPoints;
+        float angleStep = 360f / numOfPoints;
         List<Vector3> vertices = new List<Vector3> ();
         List<int> triangles = new List<int> ();
-        Quaternion rot = Quaternion.Euler(0, 0, circle);
+        Quaternion rot = Quaternion.Euler(0, 0, angleStep);
 
         vertices.Add (new Vector3(0,0,0.5f));
 
@@ -106,7 +105,7 @@ public class TowerController : MonoBehaviour
         if (rangeMesh != null)
             Destroy (rangeMesh);
         rangeMesh = new Mesh ();
-        rangeMesh.vertices = (vertices.ToArray());
-        rangeMesh.triangles = (triangles.ToArray());
+        rangeMesh.vertices = vertices.ToArray();
+        rangeMesh.triangles = triangles.ToArray();
     }
 }
