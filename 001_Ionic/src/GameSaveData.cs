@@ -33,7 +33,7 @@ public class GameSaveData
 			id = levelId,
 			waveNumber = 1,
 			towerData = new List<TowerSaveData>(),
-			coins = (BigInteger)Singleton<GlobalManager>.Instance.settings.defaultCoins,
+			coins = Singleton<GlobalManager>.Instance.settings.defaultCoins,
 			questData = new List<QuestSaveData>(),
 			bonusData = new List<BonusSaveData>()
 		};
