@@ -223,12 +223,12 @@ public class PlayFabLogin : MonoBehaviour
 
 			FindObjectOfType<SkillsController>().skills.ForEach(sc => sc.Load());
 
-			var manager = FindObjectOfType<GameManager>();
-			var gm = FindObjectOfType<GlobalManager>();
+			var gameManager = FindObjectOfType<GameManager>();
+			var globalManager = FindObjectOfType<GlobalManager>();
 			var tapManager = FindObjectOfType<TapManager>();
 
-			manager.Init();
-			gm.GoToSettings();
+			gameManager.Init();
+			globalManager.GoToSettings();
 			tapManager.UpdateTapData();
 			tapManager.UpdateDamage();
 
@@ -265,7 +265,7 @@ public class PlayFabLogin : MonoBehaviour
 		{
 			if(result.Leaderboard.Count == 0 || result.Leaderboard[0].StatValue < PlayerData.Instance.WaveLevel)
 			{
-				var request2 = new UpdatePlayerStatisticsRequest()
+				var updateRequest = new UpdatePlayerStatisticsRequest()
 				{					
 					Statistics = new List<StatisticUpdate>()
 					{
@@ -276,7 +276,7 @@ public class PlayFabLogin : MonoBehaviour
 						}
 					}
 				};
-				PlayFabClientAPI.UpdatePlayerStatistics(request2, (rrresult) => {
+				PlayFabClientAPI.UpdatePlayerStatistics(updateRequest, (updateResult) => {
 					Debug.Log("succes");
 				}, (error) => {
 					Debug.LogError(error.GenerateErrorReport());

@@ -93,19 +93,19 @@ public class TapManager : MonoBehaviour {
 		critValue = critDamageSkill.level <= 0 ? 1 : critDamageSkill.values[critDamageSkill.level] / 100f;
 		
 		// cold fingers
-		Skill coldFingerChance = PlayerData.Instance.GetSkill("coldFingers");
-		canFrost = coldFingerChance.level > 0;
-		frostChance = !canFrost ? 0 : coldFingerChance.values[coldFingerChance.level];
+		Skill coldFingersSkill = PlayerData.Instance.GetSkill("coldFingers");
+		canFrost = coldFingersSkill.level > 0;
+		frostChance = !canFrost ? 0 : coldFingersSkill.values[coldFingersSkill.level];
 		
 		// coin thief
-		Skill coinThiefChance = PlayerData.Instance.GetSkill("coinThief");
-		stealCoins = coinThiefChance.level > 0;
-		stealChance = !stealCoins ? 0 : coinThiefChance.values[coinThiefChance.level];
+		Skill coinThiefSkill = PlayerData.Instance.GetSkill("coinThief");
+		stealCoins = coinThiefSkill.level > 0;
+		stealChance = !stealCoins ? 0 : coinThiefSkill.values[coinThiefSkill.level];
 		
 		// diamond thief
-		Skill diamondThiefChance = PlayerData.Instance.GetSkill("diamondThief");
-		stealGem = diamondThiefChance.level > 0;
-		stealGemPercentage = !stealGem ? 0 : diamondThiefChance.values[diamondThiefChance.level];
+		Skill diamondThiefSkill = PlayerData.Instance.GetSkill("diamondThief");
+		stealGem = diamondThiefSkill.level > 0;
+		stealGemPercentage = !stealGem ? 0 : diamondThiefSkill.values[diamondThiefSkill.level];
 		
 		// shadow combo
 		Skill shadowComboSkill = PlayerData.Instance.GetSkill("shadowCombo");
@@ -181,8 +181,8 @@ public class TapManager : MonoBehaviour {
 
 	private void CheckCollision(Vector3 pos) {
 		var worldPos = Camera.main.ScreenToWorldPoint(pos);
-		var v = new Vector2(worldPos.x, worldPos.y);
-		var hits = Physics2D.OverlapPointAll(v);
+		var tapPoint = new Vector2(worldPos.x, worldPos.y);
+		var hits = Physics2D.OverlapPointAll(tapPoint);
 
 		// Rolled once per click, so every enemy under the same tap either gets the second hit or
 		// none does.
@@ -383,8 +383,8 @@ public class TapManager : MonoBehaviour {
 		var offset = new Vector3(0, enemy.GetComponent<BoxCollider2D>().size.y / 2, 0);
 		teleportObj.transform.localPosition = enemy.transform.position + offset;
 
-		TeleportController ct = teleportObj.GetComponentInChildren<TeleportController>();
-		ct.Init(pool, enemy);
+		TeleportController teleportController = teleportObj.GetComponentInChildren<TeleportController>();
+		teleportController.Init(pool, enemy);
 
 		// Sends the enemy back to the first waypoint, heading for the second, and unflips its skin
 		// so it faces forward again.
@@ -402,10 +402,10 @@ public class TapManager : MonoBehaviour {
 		var offset = new Vector3(0, enemy.GetComponent<BoxCollider2D>().size.y * .5f, 0);
 		stunObj.transform.localPosition = enemy.transform.position + offset;
 
-		StunController sc = stunObj.GetComponent<StunController>();
+		StunController stunController = stunObj.GetComponent<StunController>();
 		// The stun icon always stays 2 seconds, independent of the stunDuration passed to the
 		// enemy.
-		sc.Init(pool, 2.0f);
+		stunController.Init(pool, 2.0f);
 	}
 
 	#endregion
