@@ -83,33 +83,33 @@ public class FreeCoinsController : MonoBehaviour
 
 		bool prevAvailable = available;
 		// No stored timestamp means the reward was never taken, so it starts available.
-		string val = PlayerPrefs.GetString(upgradeName, string.Empty);
+		string savedTime = PlayerPrefs.GetString(upgradeName, string.Empty);
 
-		if(val != string.Empty)
+		if(savedTime != string.Empty)
 		{
-			DateTime time = DateTime.Parse(val);
+			DateTime time = DateTime.Parse(savedTime);
 			// A strict greater-than, so at exactly upgradeTimeout seconds the reward is still
 			// locked.
-			bool elapsedTime = (DateTime.Now - time).TotalSeconds > upgradeTimeout;
+			bool cooldownOver = (DateTime.Now - time).TotalSeconds > upgradeTimeout;
 
-			if(elapsedTime)
+			if(cooldownOver)
 			{	
 				available = true;
 			}
 			else
 			{
 				available = false;
-				TimeSpan deltaTime = time.AddSeconds(upgradeTimeout) - DateTime.Now;
+				TimeSpan timeRemaining = time.AddSeconds(upgradeTimeout) - DateTime.Now;
 
 				//2h15m, 12m31s... etc
-				if(deltaTime.Hours > 1)
+				if(timeRemaining.Hours > 1)
 				{
 					// Only Hours is shown, not TotalHours, so a wait of a day or more loses the
 					// days; exactly one hour left falls through to the minutes format.
-					timerText.text = deltaTime.Hours.ToString()+"h"+deltaTime.Minutes.ToString()+"m";
+					timerText.text = timeRemaining.Hours.ToString()+"h"+timeRemaining.Minutes.ToString()+"m";
 				}
 				else{
-					timerText.text = deltaTime.Minutes.ToString()+"m"+deltaTime.Seconds.ToString()+"s";
+					timerText.text = timeRemaining.Minutes.ToString()+"m"+timeRemaining.Seconds.ToString()+"s";
 				}
 
 			}	
@@ -172,18 +172,18 @@ public class FreeCoinsController : MonoBehaviour
             if(available)
                 return;
 
-			string val = PlayerPrefs.GetString(upgradeName, string.Empty);
+			string savedTime = PlayerPrefs.GetString(upgradeName, string.Empty);
             
-            if(val != string.Empty)
+            if(savedTime != string.Empty)
             {
-                DateTime time = DateTime.Parse(val);
-                TimeSpan deltaTime = time.AddSeconds(upgradeTimeout) - DateTime.Now;
+                DateTime time = DateTime.Parse(savedTime);
+                TimeSpan timeRemaining = time.AddSeconds(upgradeTimeout) - DateTime.Now;
                 
 
                 NotificationParams notificationParams = new NotificationParams
                 {
                     Id = UnityEngine.Random.Range(0, int.MaxValue),
-                    Delay = deltaTime,
+                    Delay = timeRemaining,
                     Title = notificationTitle,
                     Message = notificationMessage,
                     Ticker = "Ticker",

@@ -46,14 +46,14 @@ public class FreeUpgradeButtonController : MonoBehaviour
 	private void CheckAvailable()
 	{
 		bool prevAvailable = available;
-		string val = PlayerPrefs.GetString(upgradeName, string.Empty);
-		if(val != string.Empty)
+		string savedTime = PlayerPrefs.GetString(upgradeName, string.Empty);
+		if(savedTime != string.Empty)
 		{
-			DateTime time = DateTime.Parse(val);
+			DateTime time = DateTime.Parse(savedTime);
             TimeSpan deltaTime = DateTime.Now - time;
-			bool elapsedTime = deltaTime.TotalSeconds > upgradeTimeout;
+			bool cooldownOver = deltaTime.TotalSeconds > upgradeTimeout;
 
-			if(elapsedTime)
+			if(cooldownOver)
 			{	
 				available = true;
 			}
@@ -62,7 +62,7 @@ public class FreeUpgradeButtonController : MonoBehaviour
                 
                 // The fill shrinks from 1 to 0 as the cooldown runs; e.g. 30 s elapsed of 120
                 // gives 0.75.
-                fillUpBackground.fillAmount = Mathf.Max(0, 1f - (float)deltaTime.TotalSeconds / (float)upgradeTimeout);
+                fillUpBackground.fillAmount = Mathf.Max(0, 1f - (float)deltaTime.TotalSeconds / upgradeTimeout);
                 
                 TimeSpan timeRemaining = time.AddSeconds(upgradeTimeout) - DateTime.Now;
 
