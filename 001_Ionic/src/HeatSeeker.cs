@@ -38,9 +38,7 @@ public class HeatSeeker : Tower {
 			var shootPosition = firePos[i].position;
 			shootPosition.z = 0;
 
-			var obj = pool.GetObject();
-		
-			var projectileScript = obj.GetComponent<Projectile>();
+			var projectileScript = pool.GetObject().GetComponent<Projectile>();
 			projectileScript.Init(gameManager.map.projectiles.transform, pool, enemies[i], GetDamage(), shootPosition, sourceTowerPosition);
 			
 			projectiles[i].SetActive(false);
