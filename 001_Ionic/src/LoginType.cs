@@ -2,6 +2,6 @@
 /// The first member is zero, so an unset login type reads as that member.
 /// </summary>
 public enum LoginType {
-    Facenbook,
+    Facebook,
     Email
 }
